@@ -6,7 +6,7 @@ namespace LanveTo
 
     // This class implements the helper class that provides the Add/Remove [Event] methods of the [_IWelbeViaClientComEvents] interface
 
-    internal sealed class _IWelbeViaClientComEvents_EventProvider : _IWelbeViaClientComEvents_Event, IDisposable
+    internal sealed partial class _IWelbeViaClientComEvents_EventProvider : _IWelbeViaClientComEvents_Event, IDisposable
     {
         /// <summary>
         /// Set once by the constructor and kept for the object's lifetime, so Init can look up the

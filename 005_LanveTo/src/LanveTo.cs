@@ -153,6 +153,18 @@ namespace LanveTo
         public extern virtual bool Logout([In, MarshalAs(UnmanagedType.BStr)] string abs_Ip);
         [DispId(0x35), MethodImpl(MethodImplOptions.InternalCall, MethodCodeType=MethodCodeType.Runtime)]
         public extern virtual bool UpdateCredit([In, MarshalAs(UnmanagedType.BStr)] string abs_Code, [In] double ad_NewValue, [In, MarshalAs(UnmanagedType.BStr)] string abs_Ip);
+        /// <summary>
+        /// The events of both source interfaces; COM delivers them through the event providers.
+        /// </summary>
+        public virtual extern event _IWelbeViaClientComEvents_OnLogonFailedEventHandler OnLogonFailed;
+        public virtual extern event _IWelbeViaClientComEvents_OnBeginSessionEventHandler OnBeginSession;
+        public virtual extern event _IWelbeViaClientComEvents_OnEndSessionEventHandler OnEndSession;
+        public virtual extern event _IWelbeViaClientComEvents_OnLogonSuccessEventHandler OnLogonSuccess;
+        public virtual extern event _IWelbeViaClientComEvents_OnConnectEventHandler OnConnect;
+        public virtual extern event _IWelbeViaClientComEvents_OnDisconnectEventHandler OnDisconnect;
+        public virtual extern event _IWelbeViaClientComEvents_OnLogoutEventHandler OnLogout;
+        public virtual extern event _IWelbeViaClientEvents_OnExecuteJavascriptEventHandler OnExecuteJavascript;
+        public virtual extern event _IWelbeViaClientEvents_OnCustomMessageEventHandler OnCustomMessage;
     }
 
     /// <summary>
