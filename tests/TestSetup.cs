@@ -1,0 +1,45 @@
+using System;
+using System.IO;
+using Xunit;
+
+[assembly: CollectionBehavior(DisableTestParallelization = true)]
+
+namespace System.Runtime.CompilerServices
+{
+    [AttributeUsage(AttributeTargets.Method)]
+    sealed class ModuleInitializerAttribute : Attribute { }
+}
+
+/// <summary>
+/// Runs before any test: Mono keeps HKLM in the folder MONO_REGISTRY_PATH names, so every test run
+/// gets a registry of its own; a scratch folder holds what the tests write.
+/// </summary>
+static class TestSetup
+{
+    public static readonly string Root = Path.Combine(Path.GetTempPath(), "hotspot-tests-" + Guid.NewGuid().ToString("N"));
+    public const string ElriNia = @"HKEY_LOCAL_MACHINE\SOFTWARE\DRALEVIO\ElriNia";
+
+    [System.Runtime.CompilerServices.ModuleInitializer]
+    internal static void Init()
+    {
+        Directory.CreateDirectory(Root);
+        Environment.SetEnvironmentVariable("MONO_REGISTRY_PATH", Path.Combine(Root, "registry"));
+        if (Environment.GetEnvironmentVariable("DISPLAY") == null)
+            Environment.SetEnvironmentVariable("DISPLAY", ":99");
+    }
+
+    /// <summary>A program that only notes in its log that it ran.</summary>
+    public static string FakeProgram(string path, string log)
+    {
+        Directory.CreateDirectory(Path.GetDirectoryName(path));
+        File.WriteAllText(path, "#!/bin/sh\necho \"$0\" >> " + log + "\n");
+        System.Diagnostics.Process.Start("chmod", "+x " + path).WaitForExit();
+        return path;
+    }
+
+    public static string WaitForLog(string log)
+    {
+        for (int i = 0; i < 50 && !File.Exists(log); i++) System.Threading.Thread.Sleep(100);
+        return File.Exists(log) ? File.ReadAllText(log) : "";
+    }
+}
