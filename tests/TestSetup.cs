@@ -16,12 +16,16 @@ namespace System.Runtime.CompilerServices
 /// </summary>
 static class TestSetup
 {
-    public static readonly string Root = Path.Combine(Path.GetTempPath(), "hotspot-tests-" + Guid.NewGuid().ToString("N"));
+    public static string Root = Environment.GetEnvironmentVariable("HOTSPOT_TESTS_ROOT");
     public const string ElriNia = @"HKEY_LOCAL_MACHINE\SOFTWARE\DRALEVIO\ElriNia";
 
     [System.Runtime.CompilerServices.ModuleInitializer]
     internal static void Init()
     {
+        // The portal's domain loads this assembly too: there the process's settings stand.
+        if (Root != null) return;
+        Root = Path.Combine(Path.GetTempPath(), "hotspot-tests-" + Guid.NewGuid().ToString("N"));
+        Environment.SetEnvironmentVariable("HOTSPOT_TESTS_ROOT", Root);
         Directory.CreateDirectory(Root);
         Environment.SetEnvironmentVariable("MONO_REGISTRY_PATH", Path.Combine(Root, "registry"));
         if (Environment.GetEnvironmentVariable("DISPLAY") == null)

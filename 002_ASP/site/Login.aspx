@@ -6,4 +6,8 @@
   <noscript><div id="NoScriptDiv" runat="server"></div></noscript>
   <cc:LoginBox ID="NPGLoginBox" runat="server" ErrorControlId="ErrorDiv" />
   <div id="ErrorDiv" runat="server" class="ErrorDiv"></div>
+  <div id="TermsAndConditionsBoxDiv" style="display:none">
+    <div id="TOUDescriptionDiv" style="display:none"><a href="javascript:ShowTOU(false)">&times;</a></div>
+    <div id="TOUTextDiv"></div>
+  </div>
 </asp:Content>
