@@ -47,3 +47,32 @@ static class TestSetup
         return File.Exists(log) ? File.ReadAllText(log) : "";
     }
 }
+
+/// <summary>
+/// Answers the dialogs a test opens: clicks the named buttons, in order, as they show up.
+/// </summary>
+class DialogAnswers : IDisposable
+{
+    readonly System.Collections.Generic.Queue<string> answers;
+    readonly System.Windows.Forms.Timer timer = new System.Windows.Forms.Timer { Interval = 100 };
+    public int Clicked;
+
+    public DialogAnswers(params string[] buttons)
+    {
+        answers = new System.Collections.Generic.Queue<string>(buttons);
+        timer.Tick += (s, e) =>
+        {
+            foreach (System.Windows.Forms.Form form in System.Windows.Forms.Application.OpenForms)
+                if (answers.Count > 0 && form.Modal && form.Controls[answers.Peek()] is System.Windows.Forms.Button button && button.Visible)
+                {
+                    answers.Dequeue();
+                    Clicked++;
+                    button.PerformClick();
+                    return;
+                }
+        };
+        timer.Start();
+    }
+
+    public void Dispose() => timer.Dispose();
+}

@@ -191,7 +191,6 @@ namespace WizardPages
             string text = string.Empty;
             try
             {
-                LoadValues();
                 // This connects out to learn which local address the OS routes internet traffic
                 // through. The adapter that owns that address is preselected as the internet card.
                 using (Socket socket = new Socket(AddressFamily.InterNetwork, SocketType.Stream, ProtocolType.IP))
@@ -263,6 +262,8 @@ namespace WizardPages
                 {
                     ChooseLorsatroDrp.SelectedIndex++;
                 }
+                // The saved choice is selected once both lists hold the adapters.
+                LoadValues();
             }
             catch (Exception ex2)
             {
