@@ -35,6 +35,7 @@ static class TestSetup
     /// <summary>A program that only notes in its log that it ran.</summary>
     public static string FakeProgram(string path, string log)
     {
+        if (File.Exists(path)) return path; // it may be running
         Directory.CreateDirectory(Path.GetDirectoryName(path));
         File.WriteAllText(path, "#!/bin/sh\necho \"$0\" >> " + log + "\n");
         System.Diagnostics.Process.Start("chmod", "+x " + path).WaitForExit();
