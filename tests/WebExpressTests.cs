@@ -52,4 +52,66 @@ public class WebExpressTests
             "http add urlacl url=http://127.0.0.1:8089/hotspot/ sddl=D:(A;;GX;;;S-1-5-20)",
             "http delete urlacl url=http://127.0.0.1:8089/hotspot/" }, File.ReadAllLines(log));
     }
+
+    [Fact]
+    public void RunsAsAServiceUntilTerminated()
+    {
+        string root = Path.GetFullPath(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "../../../.."));
+        var service = System.Diagnostics.Process.Start(new System.Diagnostics.ProcessStartInfo("bash", "004_DralevioWebExpressSvc/start.sh service") { WorkingDirectory = root, UseShellExecute = false });
+        try
+        {
+            int status = 0;
+            for (int i = 0; i < 60 && status != 200; i++)
+            {
+                System.Threading.Thread.Sleep(500);
+                try { status = new Browser("http://127.0.0.1:8089/hotspot/").Get("Login.aspx").Status; } catch (System.Net.WebException) { }
+            }
+            Assert.Equal(200, status);
+            string pid = File.ReadAllText(Path.Combine(root, "out/portal/webexpress.lock")).Trim();
+            System.Diagnostics.Process.Start("kill", "-TERM " + pid).WaitForExit();
+            Assert.True(service.WaitForExit(30000));
+        }
+        finally { if (!service.HasExited) service.Kill(); }
+    }
+
+    static int FreePort()
+    {
+        var listener = new System.Net.Sockets.TcpListener(System.Net.IPAddress.Loopback, 0);
+        listener.Start();
+        int port = ((System.Net.IPEndPoint)listener.LocalEndpoint).Port;
+        listener.Stop();
+        return port;
+    }
+
+    static int Status(int port)
+    {
+        for (int i = 0; i < 60; i++)
+        {
+            try { return new Browser("http://127.0.0.1:" + port + "/hotspot").Get("").Status; }
+            catch (System.Net.WebException) { System.Threading.Thread.Sleep(500); }
+        }
+        return 0;
+    }
+
+    [Fact]
+    public void ConsoleServesAndRestartsWhenItsConfigChanges()
+    {
+        string root = Path.GetFullPath(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "../../../.."));
+        string dir = Path.Combine(TestSetup.Root, "webexpress-" + Guid.NewGuid().ToString("N"));
+        Directory.CreateDirectory(dir);
+        foreach (string file in Directory.GetFiles(Path.Combine(root, "004_DralevioWebExpressSvc/bin/Debug/net48")))
+            File.Copy(file, Path.Combine(dir, Path.GetFileName(file)));
+        string config = Path.Combine(dir, "Dralevio.WebExpress.Svc.exe.config");
+        int port = FreePort(), moved = FreePort();
+        File.WriteAllText(config, File.ReadAllText(config).Replace("port=\"8089\"", "port=\"" + port + "\"")
+            .Replace("../../../../out/site", Path.Combine(root, "out/site")));
+        var console = System.Diagnostics.Process.Start(new System.Diagnostics.ProcessStartInfo("mono", "Dralevio.WebExpress.Svc.exe /console") { WorkingDirectory = dir, UseShellExecute = false });
+        try
+        {
+            Assert.Equal(302, Status(port)); // the virtual directory goes to the default page
+            File.WriteAllText(config, File.ReadAllText(config).Replace("port=\"" + port + "\"", "port=\"" + moved + "\""));
+            Assert.Equal(302, Status(moved));
+        }
+        finally { console.Kill(); }
+    }
 }

@@ -15,6 +15,7 @@ namespace Dralevio.WebExpress.Core
 		private readonly string ms_AppId;
 		private k_AspNetHost mk_AspNetHost;
 		private bool mb_Listening;
+		private static int si_Listening;
 
 		public k_WebApplication(k_WebHost ak_WebHost, string as_VirtDir, string as_PhysicalDir, string as_DefUrl)
 		{
@@ -56,6 +57,7 @@ namespace Dralevio.WebExpress.Core
 			lk_Listener.Prefixes.Add(WebHost.GetAppUrl(this));
 			if (!lk_Listener.IsListening) { lk_Listener.Start(); }
 			mb_Listening = true;
+			System.Threading.Interlocked.Increment(ref si_Listening);
 			// A foreground thread: it keeps the program alive while the app listens.
 			new System.Threading.Thread(Listen) { Name = "WebExpress " + VirtDir }.Start();
 		}
@@ -65,6 +67,7 @@ namespace Dralevio.WebExpress.Core
 			if (mb_Listening)
 			{
 				mb_Listening = false;
+				System.Threading.Interlocked.Decrement(ref si_Listening);
 				WebHost.Listener.Prefixes.Remove(WebHost.GetAppUrl(this));
 				if (WebHost.Listener.Prefixes.Count == 0) { WebHost.Listener.Stop(); }
 			}
@@ -89,6 +92,9 @@ namespace Dralevio.WebExpress.Core
 				catch (Exception) { continue; }
 				System.Threading.ThreadPool.QueueUserWorkItem(OnContext, lk_Context);
 			}
+			// A restart (after the service's .config changed) listens again from another thread:
+			// waiting for it keeps the program from ending in between.
+			for (int i = 0; i < 50 && System.Threading.Volatile.Read(ref si_Listening) == 0; i++) { System.Threading.Thread.Sleep(100); }
 		}
 
 		private void OnContext(object ak_State)

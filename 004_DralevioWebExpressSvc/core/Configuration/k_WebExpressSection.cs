@@ -18,7 +18,8 @@ namespace Dralevio.WebExpress.Core.Configuration
 		{
 			get
 			{
-				if (mk_Default == null) { mk_Default = (k_WebExpressSection)ConfigurationManager.GetSection(SectionName); }
+				// Opened from the file itself: Mono's ConfigurationManager keeps the sections it read.
+				if (mk_Default == null) { mk_Default = (k_WebExpressSection)ConfigurationManager.OpenExeConfiguration(ConfigurationUserLevel.None).GetSection(SectionName); }
 				return mk_Default;
 			}
 		}
