@@ -7,6 +7,6 @@ cd "$(dirname "$0")/.."
 out=$PWD/out/wizard
 mkdir -p "$out/registry"
 export DISPLAY=${DISPLAY:-:99} MONO_IOMAP=all MONO_REGISTRY_PATH=$out/registry NETSH_LOG=$out/netsh.log PATH=$PWD/stubs/netsh:$PATH
-[ -e "/tmp/.X11-unix/X${DISPLAY#:}" ] || { Xvfb "$DISPLAY" -screen 0 1024x768x24 >/dev/null 2>&1 & sleep 1; }
+pgrep -f "Xvfb $DISPLAY" >/dev/null || { rm -f "/tmp/.X${DISPLAY#:}-lock" "/tmp/.X11-unix/X${DISPLAY#:}"; Xvfb "$DISPLAY" -screen 0 1024x768x24 >/dev/null 2>&1 & sleep 1; }
 cd 007_TordaRexInstaller/bin/Debug/net48
 exec mono TordaRex.__Installer.exe "$@"

@@ -27,5 +27,5 @@ cat > "$out/registry/LocalMachine/software/dralevio/elrinia/values.xml" <<XML
 </values>
 XML
 export DISPLAY=${DISPLAY:-:99} MONO_IOMAP=all MONO_REGISTRY_PATH=$out/registry
-[ -e "/tmp/.X11-unix/X${DISPLAY#:}" ] || { Xvfb "$DISPLAY" -screen 0 1024x768x24 >/dev/null 2>&1 & sleep 1; }
+pgrep -f "Xvfb $DISPLAY" >/dev/null || { rm -f "/tmp/.X${DISPLAY#:}-lock" "/tmp/.X11-unix/X${DISPLAY#:}"; Xvfb "$DISPLAY" -screen 0 1024x768x24 >/dev/null 2>&1 & sleep 1; }
 exec mono 008_TordaRexStartup/bin/Debug/net48/TordaRex.__Startup.exe ${5:+"$5"}

@@ -4,5 +4,5 @@
 set -e
 cd "$(dirname "$0")/../.."
 export DISPLAY=${DISPLAY:-:99} MONO_IOMAP=all MONO_REGISTRY_PATH=$PWD/out/msi-registry
-[ -e "/tmp/.X11-unix/X${DISPLAY#:}" ] || { Xvfb "$DISPLAY" -screen 0 1024x768x24 >/dev/null 2>&1 & sleep 1; }
+pgrep -f "Xvfb $DISPLAY" >/dev/null || { rm -f "/tmp/.X${DISPLAY#:}-lock" "/tmp/.X11-unix/X${DISPLAY#:}"; Xvfb "$DISPLAY" -screen 0 1024x768x24 >/dev/null 2>&1 & sleep 1; }
 exec mono 006_MSI/example/bin/Debug/net48/MSI.Example.exe "$@"
