@@ -11,17 +11,6 @@ using Xunit;
 
 public class MsiTests
 {
-    class Container : IWizardContainer
-    {
-        public k_InstallerSettings Settings { get; } = new k_InstallerSettings();
-        public Button NextBtn { get; } = new Button();
-        public Button PrevBtn { get; } = new Button();
-        public Button CancelBtn { get; } = new Button();
-        public Dictionary<string, string> SavedValues { get; } = new Dictionary<string, string>();
-        public void GoToNextPage() { }
-        public void ShowAnotherPage(Type ak_Type) { }
-    }
-
     /// <summary>A package that notes what is done with it.</summary>
     class Step : k_InstallerSettingsFile
     {
@@ -35,9 +24,9 @@ public class MsiTests
     readonly string dir = Path.Combine(TestSetup.Root, "msi-" + Guid.NewGuid().ToString("N"));
     readonly List<string> events = new List<string>();
 
-    k_InstallationRoutines Routines(Container container = null)
+    k_InstallationRoutines Routines(TestWizard container = null)
     {
-        var routines = new k_InstallationRoutines(new Label(), new Label(), new ProgressBar(), true) { mk_Wizard = container ?? new Container() };
+        var routines = new k_InstallationRoutines(new Label(), new Label(), new ProgressBar(), true) { mk_Wizard = container ?? new TestWizard() };
         routines.NextInstallation += f => events.Add("next " + f.Caption);
         routines.InstallationSuccess += f => events.Add("done " + f.Caption);
         routines.InstallationError += (f, e) => events.Add("error " + f.Caption + " " + (e as Win32Exception)?.NativeErrorCode);
@@ -131,7 +120,7 @@ public class MsiTests
     public void InstalledFilesRecordsAreReadBack()
     {
         Registry.LocalMachine.CreateSubKey(key).SetValue("InstalledFiles", "|Old,Desc,/p/old.msi|MSI,A[²³{}]B,D,/p/new.msi,True|EXE,E,F,/p/u.sh,-x[²³{}]y,False|MSI,S,D,/p/skip.msi,False");
-        var container = new Container();
+        var container = new TestWizard();
         container.SavedValues["/p/skip.msi"] = "0";
         var uninstall = Routines(container);
         uninstall.PrepareUninstall(key);
@@ -159,7 +148,7 @@ public class MsiTests
         Assert.False(routines.StartInstall(""));
         Assert.Equal(new[] { "install one", "install two", "rollback two", "rollback one" }, log);
         Assert.Equal("error missing 1619", events[events.Count - 1]);
-        Assert.Equal("1", ((Container)routines.mk_Wizard).SavedValues["Rollback"]);
+        Assert.Equal("1", ((TestWizard)routines.mk_Wizard).SavedValues["Rollback"]);
     }
 
     [Fact]
@@ -195,7 +184,7 @@ public class MsiTests
     public void InstallingAndUninstallingControlsArePaired()
     {
         var page = new k_WizardBase();
-        var container = new Container();
+        var container = new TestWizard();
         page.InitPage(container);
         var controls = new[] { new Label(), new Label(), null, new Label(), new Label() };
         page.DisplayInstallingUnistalling(controls);

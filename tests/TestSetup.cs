@@ -42,6 +42,19 @@ static class TestSetup
         return path;
     }
 
+    /// <summary>Runs the action with the netsh stand-in on PATH; returns what it logged.</summary>
+    public static string NetshLog(Action action)
+    {
+        string log = Path.Combine(TestSetup.Root, "netsh-" + Guid.NewGuid().ToString("N") + ".log");
+        string stubs = Path.GetFullPath(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "../../../../stubs/netsh"));
+        string path = Environment.GetEnvironmentVariable("PATH");
+        Environment.SetEnvironmentVariable("NETSH_LOG", log);
+        Environment.SetEnvironmentVariable("PATH", stubs + ":" + path);
+        try { action(); }
+        finally { Environment.SetEnvironmentVariable("PATH", path); }
+        return File.Exists(log) ? File.ReadAllText(log) : "";
+    }
+
     public static string WaitForLog(string log)
     {
         for (int i = 0; i < 50 && !File.Exists(log); i++) System.Threading.Thread.Sleep(100);
@@ -76,4 +89,17 @@ class DialogAnswers : IDisposable
     }
 
     public void Dispose() => timer.Dispose();
+}
+
+/// <summary>The wizard window around the page: its buttons, saved values and the page it was sent to.</summary>
+class TestWizard : System.Windows.Forms.Form, InstallerSettings.IWizardContainer
+{
+    public InstallerSettings.k_InstallerSettings Settings { get; } = new InstallerSettings.k_InstallerSettings();
+    public System.Windows.Forms.Button NextBtn { get; } = new System.Windows.Forms.Button();
+    public System.Windows.Forms.Button PrevBtn { get; } = new System.Windows.Forms.Button();
+    public System.Windows.Forms.Button CancelBtn { get; } = new System.Windows.Forms.Button();
+    public System.Collections.Generic.Dictionary<string, string> SavedValues { get; } = new System.Collections.Generic.Dictionary<string, string>();
+    public Type Shown;
+    public void GoToNextPage() { }
+    public void ShowAnotherPage(Type type) => Shown = type;
 }

@@ -37,20 +37,14 @@ public class WebExpressTests
     public void UrlReservationGoesThroughNetsh()
     {
         var sid = new SecurityIdentifier(WellKnownSidType.NetworkServiceSid, null);
-        string log = Path.Combine(TestSetup.Root, "netsh-" + Guid.NewGuid().ToString("N") + ".log");
-        string stubs = Path.GetFullPath(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "../../../../stubs/netsh"));
-        Environment.SetEnvironmentVariable("NETSH_LOG", log);
-        string path = Environment.GetEnvironmentVariable("PATH");
-        Environment.SetEnvironmentVariable("PATH", stubs + ":" + path);
-        try
+        string log = TestSetup.NetshLog(() =>
         {
             k_HttpApiHelper.ChangeExtensionsAce("http://127.0.0.1:8089/hotspot/", sid, false);
             k_HttpApiHelper.ChangeExtensionsAce("http://127.0.0.1:8089/hotspot/", sid, true);
-        }
-        finally { Environment.SetEnvironmentVariable("PATH", path); }
+        });
         Assert.Equal(new[] {
             "http add urlacl url=http://127.0.0.1:8089/hotspot/ sddl=D:(A;;GX;;;S-1-5-20)",
-            "http delete urlacl url=http://127.0.0.1:8089/hotspot/" }, File.ReadAllLines(log));
+            "http delete urlacl url=http://127.0.0.1:8089/hotspot/" }, log.Split(new[] { '\n' }, StringSplitOptions.RemoveEmptyEntries));
     }
 
     [Fact]

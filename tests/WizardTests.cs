@@ -37,23 +37,10 @@ public class WizardTests
     static T Field<T>(object o, string name) => (T)o.GetType().GetField(name, BindingFlags.NonPublic | BindingFlags.Instance).GetValue(o);
     static object Call(object o, string name, params object[] args) => o.GetType().GetMethod(name, BindingFlags.NonPublic | BindingFlags.Instance).Invoke(o, args);
 
-    /// <summary>The wizard window around the page: its buttons, saved values and the page it was sent to.</summary>
-    class Container : Form, IWizardContainer
-    {
-        public k_InstallerSettings Settings { get; } = new k_InstallerSettings();
-        public Button NextBtn { get; } = new Button();
-        public Button PrevBtn { get; } = new Button();
-        public Button CancelBtn { get; } = new Button();
-        public Dictionary<string, string> SavedValues { get; } = new Dictionary<string, string>();
-        public Type Shown;
-        public void GoToNextPage() { }
-        public void ShowAnotherPage(Type type) => Shown = type;
-    }
-
     static WizardPage_HotspotConfig HotspotPage(string hotspotId)
     {
         var page = new WizardPage_HotspotConfig();
-        var container = new Container();
+        var container = new TestWizard();
         container.Controls.Add(page);
         container.Show();
         page.InitPage(container);
@@ -64,18 +51,6 @@ public class WizardTests
         Field<ComboBox>(page, "ChooseCardDrp").DataSource = adapters.Clone();
         Field<ComboBox>(page, "ChooseCardDrp").SelectedIndex = 1;
         return page;
-    }
-
-    static string NetshLog(Action action)
-    {
-        string log = Path.Combine(TestSetup.Root, "netsh-" + Guid.NewGuid().ToString("N") + ".log");
-        string stubs = Path.GetFullPath(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "../../../../stubs/netsh"));
-        string path = Environment.GetEnvironmentVariable("PATH");
-        Environment.SetEnvironmentVariable("NETSH_LOG", log);
-        Environment.SetEnvironmentVariable("PATH", stubs + ":" + path);
-        try { action(); }
-        finally { Environment.SetEnvironmentVariable("PATH", path); }
-        return File.Exists(log) ? File.ReadAllText(log) : "";
     }
 
     /// <summary>Runs the wizard window in its own folder, where it reads files.config, and plays the actions.</summary>
@@ -145,8 +120,8 @@ public class WizardTests
     public void NextConfiguresTheNetworkSavesAndSaysGoodBye()
     {
         var page = HotspotPage("id-wlan0");
-        var form = (Container)page.FindForm();
-        string log = NetshLog(() => Assert.False(page.NextClicked()));
+        var form = (TestWizard)page.FindForm();
+        string log = TestSetup.NetshLog(() => Assert.False(page.NextClicked()));
         Assert.Contains("advfirewall firewall add rule name=WebExpress dir=in", log);
         Assert.Contains("advfirewall firewall add rule name=Allow HTTP Connections protocol=TCP dir=in localport=80 action=allow", log);
         Assert.Contains("routing ip autodhcp install", log);
@@ -168,7 +143,7 @@ public class WizardTests
     public void FailingSharingStepLeadsToErrorPage()
     {
         var page = HotspotPage("");
-        NetshLog(() => page.NextClicked());
-        Assert.Equal(typeof(WizardPage_Error), ((Container)page.FindForm()).Shown);
+        TestSetup.NetshLog(() => page.NextClicked());
+        Assert.Equal(typeof(WizardPage_Error), ((TestWizard)page.FindForm()).Shown);
     }
 }
