@@ -29,7 +29,7 @@ namespace Dralevio.WebExpress.Core
 
 		internal static string FormatAppUrl(string as_Address, int ai_Port, string as_VirtDir)
 		{
-			return string.Format("http://{0}:{1}{2}", as_Address, ai_Port, NormalizeVirtDir(as_VirtDir) == "/" ? "/" : NormalizeVirtDir(as_VirtDir) + "/");
+			return string.Format("http://{0}:{1}{2}/", as_Address, ai_Port, NormalizeVirtDir(as_VirtDir).TrimEnd('/'));
 		}
 
 		/// <summary>
