@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.IO;
+using System.Text.RegularExpressions;
 using System.Threading;
 using Xunit;
 
@@ -67,6 +68,23 @@ public class PortalTests
         Assert.Equal(0, bridge.ClientCount());
         Assert.Contains("Block 127.0.0.1", bridge.DriverCalls());
         Assert.Equal(0, bridge.Count("Clients", "1=1"));
+    }
+
+    [Fact]
+    public void SuccessPageScriptCountsTimeLeftDown()
+    {
+        var browser = LogIn("PAID5", 4).Get("Success.aspx");
+        // The page's scripts, with its time-left cell as the document and the one-second timer run by hand.
+        var js = new Jint.Engine().Execute(@"var cell = { innerHTML: '' }, timers = [], window = { open: function () { return {}; } };
+            var document = { referrer: '', forms: {}, getElementById: function (id) { return id == 'TimeLeftTd' ? cell : null; } };
+            function setTimeout(f, ms) { if (ms == 1000) timers.push(f); }");
+        js.Execute(File.ReadAllText(Path.Combine(host.Site, "portal.js")));
+        foreach (Match script in Regex.Matches(browser.Html, @"<script type=""text/javascript"">(.*?)</script>", RegexOptions.Singleline))
+            js.Execute(script.Groups[1].Value);
+        js.Execute("window.onload(); var first = cell.innerHTML; timers.shift()();");
+        int seconds = int.Parse(js.GetValue("mi_Seconds").ToString());
+        Assert.Equal(TimeSpan.FromSeconds(seconds + 2).ToString(@"hh\:mm\:ss"), js.GetValue("first").ToString());
+        Assert.Equal(TimeSpan.FromSeconds(seconds + 1).ToString(@"hh\:mm\:ss"), js.Evaluate("cell.innerHTML").ToString());
     }
 
     [Fact]

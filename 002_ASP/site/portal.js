@@ -30,3 +30,11 @@ function openCounter(as_Url) {
 function TestCounter() {
 	if (gk_CounterWindow == null || gk_CounterWindow.closed) openCounter("Counter.aspx");
 }
+
+// Text of a second count as the server writes the time left (a DateTime's "HH:mm:ss").
+function FormatTime(ai_Seconds) {
+	var li_Seconds = parseInt(ai_Seconds);
+	var lk_Parts = [Math.floor(li_Seconds / 3600) % 24, Math.floor(li_Seconds / 60) % 60, li_Seconds % 60];
+	for (var i = 0; i < 3; i++) if (lk_Parts[i] < 10) lk_Parts[i] = "0" + lk_Parts[i];
+	return lk_Parts.join(":");
+}
