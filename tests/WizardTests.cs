@@ -35,9 +35,9 @@ public class WizardTests
     const string Config = @"HKEY_LOCAL_MACHINE\SOFTWARE\DRALEVIO\ElriNia\LorsatroConfig";
 
     static T Field<T>(object o, string name) => (T)o.GetType().GetField(name, BindingFlags.NonPublic | BindingFlags.Instance).GetValue(o);
-    static object Call(object o, string name, params object[] args) => o.GetType().GetMethod(name, BindingFlags.NonPublic | BindingFlags.Instance).Invoke(o, args);
 
-    static WizardPage_HotspotConfig HotspotPage(string hotspotId)
+    /// <summary>The hotspot page loaded in a container, listing the machine's adapters.</summary>
+    static WizardPage_HotspotConfig LoadedPage()
     {
         var page = new WizardPage_HotspotConfig();
         var container = new TestWizard();
@@ -46,6 +46,12 @@ public class WizardTests
         page.InitPage(container);
         using (new DialogAnswers("OkBtn")) // "You need an active internet connection", where it shows
             page.LoadPage();
+        return page;
+    }
+
+    static WizardPage_HotspotConfig HotspotPage(string hotspotId)
+    {
+        var page = LoadedPage();
         var adapters = new NetworkInterface[] { new Adapter("wlan0", hotspotId), new Adapter("eth0", "id-eth0") };
         Field<ComboBox>(page, "ChooseLorsatroDrp").DataSource = adapters.Clone();
         Field<ComboBox>(page, "ChooseCardDrp").DataSource = adapters.Clone();
@@ -78,9 +84,9 @@ public class WizardTests
             "@prev",
             "page=WizardPage_Server prev=False next=True cancel=True saved=",
             "@page=WizardPages.WizardPage_GoodBye",
-            "page=WizardPage_GoodBye prev=True next=True cancel=False saved=",
+            "page=WizardPage_GoodBye prev=False next=True cancel=False saved=",
             "@cancel-no", "answered NoBtn",
-            "page=WizardPage_GoodBye prev=True next=True cancel=True saved=" }, lines);
+            "page=WizardPage_GoodBye prev=False next=True cancel=True saved=" }, lines);
     }
 
     [Fact]
@@ -131,12 +137,16 @@ public class WizardTests
         Assert.Equal("wlan0", Registry.GetValue(Config, "LorsatroDrp", null));
         Assert.Equal("eth0", Registry.GetValue(Config, "CardDrp", null));
 
-        // The next load shows the saved choice.
-        var again = HotspotPage("id-wlan0");
-        Field<ComboBox>(again, "ChooseCardDrp").SelectedIndex = 0;
-        Call(again, "LoadValues");
-        Assert.Equal("eth0", ((NetworkInterface)Field<ComboBox>(again, "ChooseCardDrp").SelectedItem).Name);
-        Assert.Equal("wlan0", ((NetworkInterface)Field<ComboBox>(again, "ChooseLorsatroDrp").SelectedItem).Name);
+        // The next load selects the saved adapters again among the machine's own (.ci/run adds two),
+        // the internet card not being the first one listed.
+        string[] listed = Field<ComboBox>(LoadedPage(), "ChooseCardDrp").Items
+            .Cast<NetworkInterface>().Select(n => n.Name).ToArray();
+        Assert.True(listed.Length > 1, "the page lists " + listed.Length + " adapters; it takes two to show the choice");
+        Registry.SetValue(Config, "LorsatroDrp", listed[0]);
+        Registry.SetValue(Config, "CardDrp", listed[1]);
+        var again = LoadedPage();
+        Assert.Equal(listed[1], ((NetworkInterface)Field<ComboBox>(again, "ChooseCardDrp").SelectedItem).Name);
+        Assert.Equal(listed[0], ((NetworkInterface)Field<ComboBox>(again, "ChooseLorsatroDrp").SelectedItem).Name);
     }
 
     [Fact]

@@ -35,6 +35,13 @@ namespace WizardPages
     public class WizardPage_GoodBye : k_TextPage
     {
         public WizardPage_GoodBye() : base("Finished", "The hotspot is configured. Next closes the setup.") { }
+
+        // Reached only once the configuration ran; the page before it by number is the Error page.
+        public override bool LoadPage()
+        {
+            base.mk_Wizard.PrevBtn.Enabled = false;
+            return true;
+        }
     }
 
     /// <summary>
