@@ -38,27 +38,16 @@ public class LauncherTests
         o.GetType().GetMethod(name, BindingFlags.NonPublic | BindingFlags.Instance).Invoke(o, args);
 
     [Fact]
-    public void SingleInstalledPartStartsAtOnceAndCloses()
+    public void SinglePartOrArgumentStartsAtOnceAndCloses()
     {
-        var form = Start(1, 0, 0, true);
-        Assert.True(form.CloseAfterInit);
+        Assert.True(Start(1, 0, 0, true).CloseAfterInit);
         Assert.EndsWith("ElriNiaManager.exe\n", TestSetup.WaitForLog(Log));
-    }
-
-    [Fact]
-    public void NumericArgumentPicksThePart()
-    {
-        var form = Start(1, 1, 1, true, (int)EStartConfiguration.TICKETSTATION);
-        Assert.True(form.CloseAfterInit);
-        Assert.Contains("ticket/Configure.exe", TestSetup.WaitForLog(Log));
-    }
-
-    [Fact]
-    public void HotspotAloneWaitsWhileServerIsNotConfigured()
-    {
-        var form = Start(1, 1, 0, false, (int)EStartConfiguration.HOTSPOT);
-        Assert.False(form.CloseAfterInit);
+        File.Delete(Log);
+        // The hotspot waits while the server is not configured.
+        Assert.False(Start(1, 1, 0, false, (int)EStartConfiguration.HOTSPOT).CloseAfterInit);
         Assert.False(File.Exists(Log));
+        Assert.True(Start(1, 1, 1, true, (int)EStartConfiguration.TICKETSTATION).CloseAfterInit);
+        Assert.EndsWith("ticket/Configure.exe\n", TestSetup.WaitForLog(Log));
     }
 
     [Fact]

@@ -45,13 +45,19 @@ public class MsiTests
         string msi = Path.Combine(dir, "Hotspot.msi"), setup = TestSetup.FakeProgram(Path.Combine(dir, "setup.sh"), Path.Combine(dir, "setup.log"));
         File.WriteAllText(msi, "package");
         var routines = Routines();
-        var msiStep = new k_InstallerSettingsMSIFile { FileName = msi, Caption = "Hot,spot", Description = "d", StartMenuFolder = "Hotspot " + Guid.NewGuid().ToString("N") };
+        var msiStep = new k_InstallerSettingsMSIFile { FileName = msi, Caption = "Hot,spot", Description = "d" };
         msiStep.StartMenuEntrys.Add(new k_StartMenuEntry { Name = "Configure", Target = setup });
         routines.MSIFiles.Add(msiStep);
         routines.MSIFiles.Add(new k_InstallerSettingsEXEFile { FileName = setup, Parameters = "install", UninstallFileName = setup, UninstallParameters = "uninstall", Caption = "Driver", Description = "d" });
 
+        k_InstallationRoutines.AddAdditionalCommandline("A=1", msi);
+        k_InstallationRoutines.AddAdditionalCommandline("B=2", msi);
+        var status = new List<string>();
+        routines.InstallStatusLbl.TextChanged += (s, e) => status.Add(routines.InstallStatusLbl.Text);
+
         routines.PrepareInstall(key, 7);
-        Assert.True(routines.StartInstall(""));
+        Assert.True(routines.StartInstall("X=0"));
+        Assert.Contains(status, t => t.Contains("(X=0,A=1,B=2 USERLANGUAGE=")); // msi.dll's ActionStart names the command line
         Assert.Equal(new[] { "next Hot,spot", "done Hot,spot", "next Driver", "done Driver" }, events);
         Assert.Equal("1", Value("Installed"));
         Assert.Equal("7", Value("Build"));
@@ -105,15 +111,6 @@ public class MsiTests
         Assert.Equal(-1, Handle(routines, InstallMessage.Terminate, ""));
         Assert.Equal("The setup finished successfully.", routines.InstallStatusLbl.Text);
         Assert.Equal(1, Handle(routines, InstallMessage.Progress, ""));
-    }
-
-    [Fact]
-    public void AdditionalCommandlinesAreJoinedPerPackage()
-    {
-        k_InstallationRoutines.AddAdditionalCommandline("A=1", "joined.msi");
-        k_InstallationRoutines.AddAdditionalCommandline("B=2", "joined.msi");
-        var all = (Dictionary<string, string>)typeof(k_InstallationRoutines).GetField("mk_AdditionalCommandlines", BindingFlags.NonPublic | BindingFlags.Static).GetValue(null);
-        Assert.Equal("A=1,B=2", all["joined.msi"]);
     }
 
     [Fact]
@@ -178,19 +175,5 @@ public class MsiTests
         while (!exe.ExecutableReady) System.Threading.Thread.Sleep(50);
         Assert.Equal(0, exe.ExitCode);
         Assert.Single(File.ReadAllLines(Path.Combine(dir, "setup.log")));
-    }
-
-    [Fact]
-    public void InstallingAndUninstallingControlsArePaired()
-    {
-        var page = new k_WizardBase();
-        var container = new TestWizard();
-        page.InitPage(container);
-        var controls = new[] { new Label(), new Label(), null, new Label(), new Label() };
-        page.DisplayInstallingUnistalling(controls);
-        Assert.Equal(new bool?[] { true, false, null, true, false }, Array.ConvertAll(controls, c => c?.Visible));
-        container.SavedValues["Uninstalling"] = "1";
-        page.DisplayInstallingUnistalling(controls);
-        Assert.Equal(new bool?[] { false, true, null, false, true }, Array.ConvertAll(controls, c => c?.Visible));
     }
 }

@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using System.IO;
 using System.Net;
-using System.Net.Sockets;
 using System.Text;
 using System.Text.RegularExpressions;
 using System.Web.Hosting;
@@ -24,7 +23,7 @@ public class PortalHost : IDisposable
 
     public PortalHost()
     {
-        string built = Path.GetFullPath(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "../../../../out/site"));
+        string built = Path.Combine(TestSetup.Repo, "out/site");
         foreach (string file in Directory.GetFiles(built, "*", SearchOption.AllDirectories))
         {
             string target = Site + file.Substring(built.Length);
@@ -43,11 +42,7 @@ public class PortalHost : IDisposable
             key.Flush(); // Mono writes the value out only now; the portal's domain reads it from disk.
         }
 
-        var listener = new TcpListener(IPAddress.Loopback, 0);
-        listener.Start();
-        int port = ((IPEndPoint)listener.LocalEndpoint).Port;
-        listener.Stop();
-        App = new k_WebApplication(new k_WebHost("127.0.0.1", port), "/hotspot", Site, "Login.aspx");
+        App = new k_WebApplication(new k_WebHost("127.0.0.1", TestSetup.FreePort()), "/hotspot", Site, "Login.aspx");
         App.Unloaded += (s, e) => { App.Start(); Restarts++; };
         App.Start();
         Url = App.WebHost.GetAppUrl(App);
@@ -86,11 +81,13 @@ public class PortalBridge : MarshalByRefObject, IRegisteredObject
         WelbeViaClient.WelbeViaClientCom.Connected = true;
     }
 
-    public long Count(string table, string where)
+    /// <summary>Rows of the Clients table, or, given a text, the Log rows that hold it.</summary>
+    public long Rows(string logText = null)
     {
         using (var command = k_Database.Connection.CreateCommand())
         {
-            command.CommandText = "SELECT COUNT(*) FROM [" + table + "] WHERE " + where;
+            command.CommandText = logText == null ? "SELECT COUNT(*) FROM [Clients]" : "SELECT COUNT(*) FROM [Log] WHERE Description LIKE @Text";
+            command.Parameters.AddWithValue("@Text", "%" + logText + "%");
             return (long)command.ExecuteScalar();
         }
     }

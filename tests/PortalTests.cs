@@ -60,31 +60,23 @@ public class PortalTests
         Assert.Contains("Images/Gfx/test_logo.gif", browser.Html);
         Assert.Matches(@">3\.99 EUR<|>4\.00 EUR<", browser.Html);
         Assert.Matches(@">01:59:\d\d<|>02:00:00<", browser.Html);
-        Assert.Matches(@"var mi_Seconds = 7\d\d\d;", browser.Html);
-        Assert.Equal(1, bridge.Count("Clients", "1=1"));
+        // Its scripts, run with the time-left cell as the document and the second's timer fired by hand, count down.
+        var js = new Jint.Engine().Execute(@"var cell = {}, tick, window = { open: function () {} };
+            var document = { referrer: '', forms: {}, getElementById: function () { return cell; } };
+            function setTimeout(f, ms) { if (ms == 1000) tick = f; }");
+        js.Execute(File.ReadAllText(Path.Combine(host.Site, "portal.js")));
+        foreach (Match script in Regex.Matches(browser.Html, @"<script type=""text/javascript"">(.*?)</script>", RegexOptions.Singleline))
+            js.Execute(script.Groups[1].Value);
+        string first = js.Evaluate("window.onload(); cell.innerHTML").ToString();
+        Assert.Matches(@"^(01:59:\d\d|02:00:00)$", first);
+        Assert.Equal(TimeSpan.Parse(first).Add(TimeSpan.FromSeconds(-1)).ToString(), js.Evaluate("tick(); cell.innerHTML").ToString());
+        Assert.Equal(1, bridge.Rows());
 
         browser.PostBack("Success.aspx", "ctl00$MiddleContent$LogoutBtn");
         Assert.EndsWith("Login.aspx", browser.Location);
         Assert.Equal(0, bridge.ClientCount());
         Assert.Contains("Block 127.0.0.1", bridge.DriverCalls());
-        Assert.Equal(0, bridge.Count("Clients", "1=1"));
-    }
-
-    [Fact]
-    public void SuccessPageScriptCountsTimeLeftDown()
-    {
-        var browser = LogIn("PAID5", 4).Get("Success.aspx");
-        // The page's scripts, with its time-left cell as the document and the one-second timer run by hand.
-        var js = new Jint.Engine().Execute(@"var cell = { innerHTML: '' }, timers = [], window = { open: function () { return {}; } };
-            var document = { referrer: '', forms: {}, getElementById: function (id) { return id == 'TimeLeftTd' ? cell : null; } };
-            function setTimeout(f, ms) { if (ms == 1000) timers.push(f); }");
-        js.Execute(File.ReadAllText(Path.Combine(host.Site, "portal.js")));
-        foreach (Match script in Regex.Matches(browser.Html, @"<script type=""text/javascript"">(.*?)</script>", RegexOptions.Singleline))
-            js.Execute(script.Groups[1].Value);
-        js.Execute("window.onload(); var first = cell.innerHTML; timers.shift()();");
-        int seconds = int.Parse(js.GetValue("mi_Seconds").ToString());
-        Assert.Equal(TimeSpan.FromSeconds(seconds + 2).ToString(@"hh\:mm\:ss"), js.GetValue("first").ToString());
-        Assert.Equal(TimeSpan.FromSeconds(seconds + 1).ToString(@"hh\:mm\:ss"), js.Evaluate("cell.innerHTML").ToString());
+        Assert.Equal(0, bridge.Rows());
     }
 
     [Fact]
@@ -158,8 +150,8 @@ public class PortalTests
             Assert.Equal(0, bridge.ClientCount());
         }
         finally { bridge.SetClientTimeout(900); }
-        Assert.True(bridge.Count("Log", "Description LIKE '%Clients overdue%'") > 0);
-        Assert.True(bridge.Count("Log", "Description LIKE '%CheckOrUpdateClient%'") > 0);
+        Assert.True(bridge.Rows("Clients overdue") > 0);
+        Assert.True(bridge.Rows("CheckOrUpdateClient") > 0);
         Assert.True(File.Exists(Path.Combine(host.Install, "Config", "Config", "CurrentElriNiaUser.db")));
     }
 

@@ -18,6 +18,7 @@ static class TestSetup
 {
     public static string Root = Environment.GetEnvironmentVariable("HOTSPOT_TESTS_ROOT");
     public const string ElriNia = @"HKEY_LOCAL_MACHINE\SOFTWARE\DRALEVIO\ElriNia";
+    public static readonly string Repo = Path.GetFullPath(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "../../../.."));
 
     [System.Runtime.CompilerServices.ModuleInitializer]
     internal static void Init()
@@ -46,13 +47,22 @@ static class TestSetup
     public static string NetshLog(Action action)
     {
         string log = Path.Combine(TestSetup.Root, "netsh-" + Guid.NewGuid().ToString("N") + ".log");
-        string stubs = Path.GetFullPath(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "../../../../stubs/netsh"));
+        string stubs = Path.Combine(Repo, "stubs/netsh");
         string path = Environment.GetEnvironmentVariable("PATH");
         Environment.SetEnvironmentVariable("NETSH_LOG", log);
         Environment.SetEnvironmentVariable("PATH", stubs + ":" + path);
         try { action(); }
         finally { Environment.SetEnvironmentVariable("PATH", path); }
         return File.Exists(log) ? File.ReadAllText(log) : "";
+    }
+
+    public static int FreePort()
+    {
+        var listener = new System.Net.Sockets.TcpListener(System.Net.IPAddress.Loopback, 0);
+        listener.Start();
+        int port = ((System.Net.IPEndPoint)listener.LocalEndpoint).Port;
+        listener.Stop();
+        return port;
     }
 
     public static string WaitForLog(string log)

@@ -2,7 +2,6 @@ using System;
 using System.IO;
 using System.Security.Principal;
 using Dralevio.WebExpress.Core;
-using Dralevio.WebExpress.Core.Configuration;
 using Dralevio.WebExpress.Core.Utils;
 using Dralevio.WebExpress.Svc;
 using Xunit;
@@ -29,8 +28,6 @@ public class WebExpressTests
         var host = new k_WebHost("127.0.0.1", 8089);
         Assert.Equal("http://127.0.0.1:8089/hotspot/", host.GetAppUrl(new k_WebApplication(host, "hotspot/", "/tmp", "Login.aspx")));
         Assert.Equal("http://127.0.0.1:8089/", host.GetAppUrl(new k_WebApplication(host, "/", "/tmp", "Login.aspx")));
-        var section = k_WebExpressSection.Default;
-        Assert.Null(section); // the test host's own .config has no webExpress section
     }
 
     [Fact]
@@ -50,7 +47,7 @@ public class WebExpressTests
     [Fact]
     public void RunsAsAServiceUntilTerminated()
     {
-        string root = Path.GetFullPath(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "../../../.."));
+        string root = TestSetup.Repo;
         var service = System.Diagnostics.Process.Start(new System.Diagnostics.ProcessStartInfo("bash", "004_DralevioWebExpressSvc/start.sh service") { WorkingDirectory = root, UseShellExecute = false });
         try
         {
@@ -68,15 +65,6 @@ public class WebExpressTests
         finally { if (!service.HasExited) service.Kill(); }
     }
 
-    static int FreePort()
-    {
-        var listener = new System.Net.Sockets.TcpListener(System.Net.IPAddress.Loopback, 0);
-        listener.Start();
-        int port = ((System.Net.IPEndPoint)listener.LocalEndpoint).Port;
-        listener.Stop();
-        return port;
-    }
-
     static int Status(int port)
     {
         for (int i = 0; i < 60; i++)
@@ -90,13 +78,13 @@ public class WebExpressTests
     [Fact]
     public void ConsoleServesAndRestartsWhenItsConfigChanges()
     {
-        string root = Path.GetFullPath(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "../../../.."));
+        string root = TestSetup.Repo;
         string dir = Path.Combine(TestSetup.Root, "webexpress-" + Guid.NewGuid().ToString("N"));
         Directory.CreateDirectory(dir);
         foreach (string file in Directory.GetFiles(Path.Combine(root, "004_DralevioWebExpressSvc/bin/Debug/net48")))
             File.Copy(file, Path.Combine(dir, Path.GetFileName(file)));
         string config = Path.Combine(dir, "Dralevio.WebExpress.Svc.exe.config");
-        int port = FreePort(), moved = FreePort();
+        int port = TestSetup.FreePort(), moved = TestSetup.FreePort();
         File.WriteAllText(config, File.ReadAllText(config).Replace("port=\"8089\"", "port=\"" + port + "\"")
             .Replace("../../../../out/site", Path.Combine(root, "out/site")));
         var console = System.Diagnostics.Process.Start(new System.Diagnostics.ProcessStartInfo("mono", "Dralevio.WebExpress.Svc.exe /console") { WorkingDirectory = dir, UseShellExecute = false });

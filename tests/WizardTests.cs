@@ -1,12 +1,10 @@
 using System;
-using System.Collections.Generic;
 using System.Diagnostics;
 using System.Linq;
 using System.IO;
 using System.Net.NetworkInformation;
 using System.Reflection;
 using System.Windows.Forms;
-using InstallerSettings;
 using Microsoft.Win32;
 using WizardPages;
 using Xunit;
@@ -62,7 +60,7 @@ public class WizardTests
     /// <summary>Runs the wizard window in its own folder, where it reads files.config, and plays the actions.</summary>
     static string[] Wizard(params string[] args)
     {
-        string dir = Path.GetFullPath(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "../../../../007_TordaRexInstaller/bin/Debug/net48"));
+        string dir = Path.Combine(TestSetup.Repo, "007_TordaRexInstaller/bin/Debug/net48");
         var info = new ProcessStartInfo("mono", "WizardDriver.exe " + string.Join(" ", args.Select(a => "\"" + a + "\"")))
         { WorkingDirectory = dir, UseShellExecute = false, RedirectStandardOutput = true };
         using (var process = Process.Start(info))
@@ -137,11 +135,9 @@ public class WizardTests
         Assert.Equal("wlan0", Registry.GetValue(Config, "LorsatroDrp", null));
         Assert.Equal("eth0", Registry.GetValue(Config, "CardDrp", null));
 
-        // The next load selects the saved adapters again among the machine's own (.ci/run adds two),
-        // the internet card not being the first one listed.
-        string[] listed = Field<ComboBox>(LoadedPage(), "ChooseCardDrp").Items
-            .Cast<NetworkInterface>().Select(n => n.Name).ToArray();
-        Assert.True(listed.Length > 1, "the page lists " + listed.Length + " adapters; it takes two to show the choice");
+        // The next load selects saved adapters again, of the machine's (.ci/run adds two), the card not the first.
+        string[] listed = Field<ComboBox>(LoadedPage(), "ChooseCardDrp").Items.Cast<NetworkInterface>().Select(n => n.Name).ToArray();
+        Assert.True(listed.Length > 1, "two adapters that are up are needed");
         Registry.SetValue(Config, "LorsatroDrp", listed[0]);
         Registry.SetValue(Config, "CardDrp", listed[1]);
         var again = LoadedPage();

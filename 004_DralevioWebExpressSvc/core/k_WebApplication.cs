@@ -12,24 +12,28 @@ namespace Dralevio.WebExpress.Core
 	/// </summary>
 	public class k_WebApplication
 	{
+		private readonly k_WebHost mk_WebHost;
+		private readonly string ms_VirtDir;
+		private readonly string ms_PhysicalDir;
+		private readonly string ms_DefUrl;
 		private readonly string ms_AppId;
 		private k_AspNetHost mk_AspNetHost;
 		private bool mb_Listening;
-		private static int si_Listening;
+		private static int mi_ListeningApps;
 
 		public k_WebApplication(k_WebHost ak_WebHost, string as_VirtDir, string as_PhysicalDir, string as_DefUrl)
 		{
-			WebHost = ak_WebHost;
-			VirtDir = k_WebHost.NormalizeVirtDir(as_VirtDir);
-			PhysicalDir = Path.GetFullPath(as_PhysicalDir);
-			DefUrl = as_DefUrl;
-			ms_AppId = string.Format("WebExpress{0}_{1}", ak_WebHost.Port, VirtDir.Trim('/'));
+			mk_WebHost = ak_WebHost;
+			ms_VirtDir = k_WebHost.NormalizeVirtDir(as_VirtDir);
+			ms_PhysicalDir = Path.GetFullPath(as_PhysicalDir);
+			ms_DefUrl = as_DefUrl;
+			ms_AppId = string.Format("WebExpress{0}_{1}", ak_WebHost.Port, ms_VirtDir.Trim('/'));
 		}
 
-		public k_WebHost WebHost { get; private set; }
-		public string VirtDir { get; private set; }
-		public string PhysicalDir { get; private set; }
-		public string DefUrl { get; private set; }
+		public k_WebHost WebHost { get { return mk_WebHost; } }
+		public string VirtDir { get { return ms_VirtDir; } }
+		public string PhysicalDir { get { return ms_PhysicalDir; } }
+		public string DefUrl { get { return ms_DefUrl; } }
 
 		/// <summary>
 		/// The id under which the ApplicationManager keeps the app's domain.
@@ -57,7 +61,7 @@ namespace Dralevio.WebExpress.Core
 			lk_Listener.Prefixes.Add(WebHost.GetAppUrl(this));
 			if (!lk_Listener.IsListening) { lk_Listener.Start(); }
 			mb_Listening = true;
-			System.Threading.Interlocked.Increment(ref si_Listening);
+			System.Threading.Interlocked.Increment(ref mi_ListeningApps);
 			// A foreground thread: it keeps the program alive while the app listens.
 			new System.Threading.Thread(Listen) { Name = "WebExpress " + VirtDir }.Start();
 		}
@@ -67,7 +71,7 @@ namespace Dralevio.WebExpress.Core
 			if (mb_Listening)
 			{
 				mb_Listening = false;
-				System.Threading.Interlocked.Decrement(ref si_Listening);
+				System.Threading.Interlocked.Decrement(ref mi_ListeningApps);
 				WebHost.Listener.Prefixes.Remove(WebHost.GetAppUrl(this));
 				if (WebHost.Listener.Prefixes.Count == 0) { WebHost.Listener.Stop(); }
 			}
@@ -94,7 +98,7 @@ namespace Dralevio.WebExpress.Core
 			}
 			// A restart (after the service's .config changed) listens again from another thread:
 			// waiting for it keeps the program from ending in between.
-			for (int i = 0; i < 50 && System.Threading.Volatile.Read(ref si_Listening) == 0; i++) { System.Threading.Thread.Sleep(100); }
+			for (int i = 0; i < 50 && System.Threading.Volatile.Read(ref mi_ListeningApps) == 0; i++) { System.Threading.Thread.Sleep(100); }
 		}
 
 		private void OnContext(object ak_State)

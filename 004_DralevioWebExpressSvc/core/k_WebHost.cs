@@ -10,15 +10,17 @@ namespace Dralevio.WebExpress.Core
 	public class k_WebHost
 	{
 		private readonly HttpListener mk_Listener = new HttpListener();
+		private readonly string ms_Address;
+		private readonly int mi_Port;
 
 		public k_WebHost(string as_Address, int ai_Port)
 		{
-			Address = as_Address;
-			Port = ai_Port;
+			ms_Address = as_Address;
+			mi_Port = ai_Port;
 		}
 
-		public string Address { get; private set; }
-		public int Port { get; private set; }
+		public string Address { get { return ms_Address; } }
+		public int Port { get { return mi_Port; } }
 		internal HttpListener Listener { get { return mk_Listener; } }
 
 		/// <summary>

@@ -26,29 +26,14 @@ namespace MSI
     }
 
     /// <summary>
-    /// Windows Installer's INSTALLMESSAGE types: the high byte of a message type.
+    /// Windows Installer's INSTALLMESSAGE types that the library handles: the high byte of a message type.
     /// </summary>
     public enum InstallMessage
     {
-        FatalExit = 0x00000000,
-        Error = 0x01000000,
-        Warning = 0x02000000,
-        User = 0x03000000,
-        Info = 0x04000000,
-        FilesInUse = 0x05000000,
-        ResolveSource = 0x06000000,
-        OutOfDiskSpace = 0x07000000,
         ActionStart = 0x08000000,
         ActionData = 0x09000000,
         Progress = 0x0A000000,
-        CommonData = 0x0B000000,
-        Initialize = 0x0C000000,
-        Terminate = 0x0D000000,
-        ShowDialog = 0x0E000000,
-        Performance = 0x0F000000,
-        RMFilesInUse = 0x19000000,
-        InstallStart = 0x1A000000,
-        InstallEnd = 0x1B000000
+        Terminate = 0x0D000000
     }
 
     /// <summary>

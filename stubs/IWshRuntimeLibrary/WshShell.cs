@@ -35,12 +35,11 @@ namespace IWshRuntimeLibrary
 
         public string FullName { get; private set; }
         public string TargetPath { get; set; }
-        public string Arguments { get; set; }
         public string WorkingDirectory { get; set; }
 
         /// <summary>
-        /// Writes the shortcut file: its target, arguments and working directory, one a line.
+        /// Writes the shortcut file: its target and working directory, one a line.
         /// </summary>
-        public void Save() { File.WriteAllLines(FullName, new[] { TargetPath, Arguments, WorkingDirectory }); }
+        public void Save() { File.WriteAllLines(FullName, new[] { TargetPath, WorkingDirectory }); }
     }
 }

@@ -38,7 +38,7 @@ namespace WelbeViaClient
 		public void Init() { }
 		public bool IsConnected() { return Connected; }
 		public double BasicPrice() { return Price; }
-		public int SCGetServerIntervall() { return 60; }
+		public int SCGetServerIntervall() { throw new NotSupportedException(); }
 
 		/// <summary>
 		/// A known code opens a session for the address; an empty code logs in the address's own
@@ -75,17 +75,7 @@ namespace WelbeViaClient
 			}
 		}
 
-		public bool UpdateCredit(string abs_Code, double ad_NewValue, string abs_Ip)
-		{
-			lock (mk_Lock)
-			{
-				if (!mk_Credits.ContainsKey(abs_Code)) { return false; }
-				mk_Credits[abs_Code] = ad_NewValue;
-				Session lk_Session;
-				if (mk_Sessions.TryGetValue(abs_Ip, out lk_Session)) { lk_Session.Since = DateTime.Now; }
-				return true;
-			}
-		}
+		public bool UpdateCredit(string abs_Code, double ad_NewValue, string abs_Ip) { throw new NotSupportedException(); }
 
 		/// <summary>
 		/// Keeps the credit left at the end of the address's session.
@@ -106,8 +96,8 @@ namespace WelbeViaClient
 
 		public uint CurrentLanguage { get; set; } = 1033;
 		public object Languages { get { return null; } }
-		public string GetName(uint adw_LangID) { return "English"; }
-		public string GetEnglishName(uint adw_LangID) { return "English"; }
+		public string GetName(uint adw_LangID) { throw new NotSupportedException(); }
+		public string GetEnglishName(uint adw_LangID) { throw new NotSupportedException(); }
 
 		public string LoadString(uint adw_StringID)
 		{
@@ -134,10 +124,8 @@ namespace WelbeViaClient
 			{ 40023, "Credit" },
 			{ 40024, "Time left" },
 			{ 40025, "You are online.{0}" },
-			{ 40026, "Disconnect" },
 			{ 40027, "Please allow pop-ups for this page to see your counter." },
 			{ 40028, "Keep this page open while you surf." },
-			{ 40029, "Block all" },
 			{ 40030, "The counter opens in a window of its own." },
 			{ 40031, "Logged in" },
 			{ 40032, "Counter" },

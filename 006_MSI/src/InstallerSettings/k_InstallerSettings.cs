@@ -55,9 +55,6 @@ namespace InstallerSettings
 
         [XmlAttribute]
         public string Target;
-
-        [XmlAttribute]
-        public string Arguments;
     }
 
     /// <summary>
@@ -70,11 +67,6 @@ namespace InstallerSettings
         public string Description;
         public bool Optional;
 
-        /// <summary>
-        /// The start-menu folder of the package's shortcuts, below the start menu's programs.
-        /// </summary>
-        public string StartMenuFolder;
-
         [XmlArrayItem("StartMenuEntry")]
         public List<k_StartMenuEntry> StartMenuEntrys = new List<k_StartMenuEntry>();
 
@@ -83,7 +75,7 @@ namespace InstallerSettings
         public abstract void Rollback(bool ab_Deinstalling);
 
         /// <summary>
-        /// Creates the package's start-menu folder and shortcuts and records them, folder first,
+        /// Creates the package's start-menu folder (its caption) and shortcuts and records them, folder first,
         /// as "file:path;" records in the StartMenuEntrys value under the key.
         /// </summary>
         public void CreateStartMenuEntrys(string as_PathToRegistry)
@@ -95,7 +87,7 @@ namespace InstallerSettings
 
             WshShell lk_Shell = new WshShell();
             object lk_Programs = "Programs";
-            string ls_Folder = Path.Combine((string)lk_Shell.SpecialFolders.Item(ref lk_Programs), StartMenuFolder ?? Caption);
+            string ls_Folder = Path.Combine((string)lk_Shell.SpecialFolders.Item(ref lk_Programs), Caption);
             Directory.CreateDirectory(ls_Folder);
 
             string ls_File = Path.GetFileName(FileName);
@@ -108,7 +100,6 @@ namespace InstallerSettings
                 string ls_Link = Path.Combine(ls_Folder, lk_Entry.Name + ".lnk");
                 IWshShortcut lk_Shortcut = (IWshShortcut)lk_Shell.CreateShortcut(ls_Link);
                 lk_Shortcut.TargetPath = System.Environment.ExpandEnvironmentVariables(lk_Entry.Target ?? string.Empty);
-                lk_Shortcut.Arguments = lk_Entry.Arguments ?? string.Empty;
                 lk_Shortcut.WorkingDirectory = Application.StartupPath;
                 lk_Shortcut.Save();
                 lk_Records.AppendFormat("{0}:{1};", ls_File, ls_Link);
