@@ -75,8 +75,8 @@ namespace InstallerSettings
         public abstract void Rollback(bool ab_Deinstalling);
 
         /// <summary>
-        /// Creates the package's start-menu folder (its caption) and shortcuts and records them, folder first,
-        /// as "file:path;" records in the StartMenuEntrys value under the key.
+        /// Creates the package's start-menu folder (its caption) and shortcuts and records them,
+        /// folder first, as "file:path;" records in the StartMenuEntrys value under the key.
         /// </summary>
         public void CreateStartMenuEntrys(string as_PathToRegistry)
         {
