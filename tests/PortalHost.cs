@@ -55,6 +55,16 @@ public class PortalHost : IDisposable
     public PortalBridge Bridge => new Browser(Url).Get("Error.aspx") == null ? null :
         (PortalBridge)ApplicationManager.GetApplicationManager().CreateObject(App.AppId, typeof(PortalBridge), App.VirtDir, Site, false);
 
+    /// <summary>A postback from another machine on the hotspot, handed to the web app as WebExpress hands it.</summary>
+    public int RemotePostBack(string page, string form)
+    {
+        object aspNet = typeof(k_WebApplication).GetField("mk_AspNetHost", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance).GetValue(App);
+        var request = new k_RequestData { Verb = "POST", Path = App.VirtDir.TrimEnd('/') + "/" + page, Query = "", RawUrl = App.VirtDir.TrimEnd('/') + "/" + page, Protocol = "HTTP/1.1",
+            RemoteAddress = "192.168.137.20", RemotePort = 50000, LocalAddress = "192.168.137.1", LocalPort = 80, Body = Encoding.UTF8.GetBytes(form),
+            Headers = new[] { new[] { "Content-Type", "application/x-www-form-urlencoded" }, new[] { "Content-Length", Encoding.UTF8.GetByteCount(form).ToString() } } };
+        return ((k_ResponseData)aspNet.GetType().GetMethod("ProcessRequest").Invoke(aspNet, new object[] { request })).Status;
+    }
+
     public void Dispose() => App.Stop();
 }
 
@@ -109,7 +119,10 @@ public class Browser
     public Browser Get(string page) => Send(page, null);
 
     /// <summary>Posts the page's form back, as __doPostBack(target) or a click on a submit button.</summary>
-    public Browser PostBack(string page, string target, Dictionary<string, string> fields = null)
+    public Browser PostBack(string page, string target, Dictionary<string, string> fields = null) => Send(page, Form(target, fields));
+
+    /// <summary>The page's form as a postback sends it.</summary>
+    public string Form(string target, Dictionary<string, string> fields = null)
     {
         var data = new Dictionary<string, string>();
         foreach (Match m in Regex.Matches(Html, "<input type=\"hidden\" name=\"([^\"]+)\" id=\"[^\"]*\" value=\"([^\"]*)\""))
@@ -119,7 +132,7 @@ public class Browser
         if (fields != null) foreach (var f in fields) data[f.Key] = f.Value;
         var body = new StringBuilder();
         foreach (var d in data) body.Append(body.Length == 0 ? "" : "&").Append(Uri.EscapeDataString(d.Key)).Append('=').Append(Uri.EscapeDataString(d.Value));
-        return Send(page, body.ToString());
+        return body.ToString();
     }
 
     Browser Send(string page, string body)

@@ -136,6 +136,12 @@ public class PortalTests
         Assert.Equal(0, bridge.ClientCount());
         admin.PostBack("Stats.aspx", null, new Dictionary<string, string> { { "ctl00$MiddleContent$AllowBtn", "Allow all" } });
         Assert.Contains("AllowAll", bridge.DriverCalls());
+
+        // The actions are the local admin's only: one posted from a guest's machine goes to the login page.
+        LogIn("PAID5", 2);
+        string block = admin.Get("Stats.aspx").Form(null, new Dictionary<string, string> { { "ctl00$MiddleContent$BlockBtn", "Block" } });
+        Assert.Equal(302, host.RemotePostBack("Stats.aspx", block));
+        Assert.Equal(1, bridge.ClientCount());
     }
 
     [Fact]
@@ -163,6 +169,11 @@ public class PortalTests
         Assert.Contains("Images/Gfx/test_logo.gif", browser.Html);
         Assert.Contains("terms of use", browser.Html);
         Assert.Contains("PrepaidCodeTOUBgCenter", browser.Html);
+        // The terms, with their line break and quotes, show in the box the terms-of-use link opens.
+        var js = new Jint.Engine().Execute("var els = {}, window = {}, self = {}, document = { body: {}, getElementById: function (id) { return els[id] || (els[id] = { style: {} }); } };");
+        foreach (Match script in Regex.Matches(browser.Html, @"<script type=""text/javascript"">(.*?)</script>", RegexOptions.Singleline))
+            if (script.Groups[1].Value.Contains("ShowTOU")) js.Execute(script.Groups[1].Value);
+        Assert.Equal("Terms of use: the hotspot may be used for \"lawful\" purposes only.\r<br />The operator logs the times of use.", js.Evaluate("ShowTOU(true); els.TOUTextDiv.innerHTML").ToString());
     }
 
     [Fact]

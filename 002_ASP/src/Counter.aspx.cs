@@ -72,6 +72,7 @@ namespace ASP {
         }
         protected override void OnPreRender(EventArgs e) {
             RegisterScript();
+            base.OnPreRender(e);
         }
         
         private void RegisterScript() {

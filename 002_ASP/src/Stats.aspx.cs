@@ -39,13 +39,13 @@ namespace ASP {
         
         protected void Page_Load(object sender, System.EventArgs e) {
             Page.Title = Global.ElriNia.LoadString(40035);
+            // Postbacks run the administrative actions, so they are local only too.
+            if (!Request.IsLocal)
+            {
+                Session["LastError"] = "1000";
+                Response.Redirect("login.aspx");
+            }
             if (!IsPostBack) {
-                if (!Request.IsLocal)
-                {
-                    Session["LastError"] = "1000";
-                    Response.Redirect("login.aspx");
-                }
-
                 LoadString();
                 ClientsRpt.DataSource = Global.Clients.Values;
                 ClientsRpt.DataBind();

@@ -132,7 +132,7 @@ namespace WelbeViaClient
 			{ 40033, "Please turn on JavaScript to log in." },
 			{ 40034, "Hotspot login" },
 			{ 40035, "Hotspot statistics" },
-			{ 40036, "Terms of use: the hotspot may be used for lawful purposes only.\nThe operator logs the times of use." },
+			{ 40036, "Terms of use: the hotspot may be used for \"lawful\" purposes only.\r\nThe operator logs the times of use." },
 			{ 40037, "Closing this window does not end your session." },
 			{ 40038, "Do you really want to log out?" },
 			{ ErrorNotConnected, "The hotspot cannot reach its server." },

@@ -533,8 +533,8 @@ namespace CysaTra
             if (!manager.IsClientScriptBlockRegistered(GetType(), "LoginKeyPress"))
             {
 				// Newlines in the terms text become <br /> because the text is inserted into
-				// innerHTML.
-				string ls_ScriptBlock = string.Format(ScriptBlock, mk_LoginBtn.UniqueID, mk_CodeEdt.ClientID, k_Tools.LoadString(40036).Replace("\n", "<br />"));
+				// innerHTML; the text is encoded for the script string literal it stands in.
+				string ls_ScriptBlock = string.Format(ScriptBlock, mk_LoginBtn.UniqueID, mk_CodeEdt.ClientID, HttpUtility.JavaScriptStringEncode(k_Tools.LoadString(40036).Replace("\n", "<br />")));
                 manager.RegisterClientScriptBlock(GetType(), "LoginKeyPress", ls_ScriptBlock, false);
 				
             }
