@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.IO;
+using System.Reflection;
 using System.Text.RegularExpressions;
 using System.Threading;
 using Xunit;
@@ -189,6 +190,26 @@ public class PortalTests
         for (int i = 0; i < 100 && host.Restarts == restarts; i++) Thread.Sleep(200);
         Assert.Equal(restarts + 1, host.Restarts);
         Assert.Equal(200, new Browser(host.Url).Get("Login.aspx").Status);
+    }
+
+    [Fact]
+    public void ButtonCaptionClickScriptAndServerValidation()
+    {
+        if (Global.ElriNia == null) Global.ElriNia = new k_ElriNia(new WelbeViaClient.WelbeViaClientCom());
+        var page = new System.Web.UI.Page();
+        var button = new CysaTra.SCButton { ClientOnly = true, OnClientClick = "openCounter('Counter.aspx')" };
+        page.Controls.Add(button);
+        Assert.Equal("Login", button.Text);
+        button.TitleID = 40008;
+        Assert.Equal("Logout", button.Text);
+
+        typeof(CysaTra.SCButton).GetMethod("AddAttributesToRender", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(button, new object[] { new System.Web.UI.HtmlTextWriter(new StringWriter()) });
+        Assert.Equal("openCounter('Counter.aspx');return false;", button.Attributes["onclick"]);
+
+        bool valid = false;
+        button.Click += (s, e) => valid = page.IsValid;
+        ((System.Web.UI.IPostBackEventHandler)button).RaisePostBackEvent("");
+        Assert.True(valid);
     }
 
     [Fact]

@@ -45,8 +45,9 @@ public class k_Config
         ms_CurrencySign = System.Threading.Thread.CurrentThread.CurrentCulture.NumberFormat.CurrencySymbol;
 
 		//read XML config file for user defined configuration
-		RegistryKey LorsatroInstall = Registry.LocalMachine.OpenSubKey(@"SOFTWARE\DRALEVIO\ElriNia", true);
+		RegistryKey LorsatroInstall = Registry.LocalMachine.OpenSubKey(@"SOFTWARE\DRALEVIO\ElriNia");
 		string InstallPath = LorsatroInstall != null ? LorsatroInstall.GetValue("LorsaTroInstallDir") as string : null;
+		if (LorsatroInstall != null) LorsatroInstall.Close();
 		if (!string.IsNullOrEmpty(InstallPath))
 		{
 			XmlDocument docConfig = new XmlDocument();

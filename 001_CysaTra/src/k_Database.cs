@@ -35,8 +35,9 @@ public class k_Database
         {
             if (mk_Connection == null)
             {
-                var ClientKey = Registry.LocalMachine.OpenSubKey(@"SOFTWARE\DRALEVIO\ElriNia", true);
-                string LorsatroPath = ClientKey.GetValue("LorsaTroInstallDir") as string;
+                var ClientKey = Registry.LocalMachine.OpenSubKey(@"SOFTWARE\DRALEVIO\ElriNia");
+                string LorsatroPath = ClientKey != null ? ClientKey.GetValue("LorsaTroInstallDir") as string : null;
+                if (ClientKey != null) ClientKey.Close();
 
                 // With no install directory configured, the connection stays null and every use of
                 // Connection throws.

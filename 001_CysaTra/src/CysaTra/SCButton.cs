@@ -299,15 +299,15 @@ namespace CysaTra
 					return string.Empty;
 				}
 
-				// Reloads the caption when none is cached or the cached id differs from TitleID.
-				// Both reads use the same ViewState entry, so in practice only the null check
-				// decides, and a Text set by hand survives until cleared.
+				// Reloads the caption when none is cached or the id it was cached for differs from
+				// TitleID; a Text set by hand survives until TitleID changes.
 				if ( ViewState[ "Text" ] == null ||
-					 ( int )ViewState[ "TitleId" ] != TitleID )
+					 ( int? )ViewState[ "TextId" ] != TitleID )
 				{
 					// Caching the localized string in ViewState keeps it across postbacks without
 					// another lookup.
 					ViewState[ "Text" ] = LoadString( TitleID );
+					ViewState[ "TextId" ] = TitleID;
 				}
 
 				return ViewState[ "Text" ] as string;
@@ -315,6 +315,7 @@ namespace CysaTra
 			set
 			{
 				ViewState[ "Text" ] = value;
+				ViewState[ "TextId" ] = TitleID;
 			}
 		}
 
@@ -329,9 +330,10 @@ namespace CysaTra
 
 				// Same caching rule as Text, keyed on AltId and stored under "AltText".
 				if ( ViewState[ "AltText" ] == null ||
-					 ( int )ViewState[ "AltId" ] != AltID )
+					 ( int? )ViewState[ "AltTextId" ] != AltID )
 				{
 					ViewState[ "AltText" ] = LoadString( AltID );
+					ViewState[ "AltTextId" ] = AltID;
 				}
 
 				return ViewState[ "AltText" ] as string;
@@ -592,7 +594,7 @@ namespace CysaTra
 				{
 					// In client-only mode no postback reference is added, so the server Click and
 					// Command events never fire from this button.
-					ls_OnClick += OnClientClick;
+					ls_OnClick += OnClientClick + ";";
 				}
 				else
 				{
@@ -786,6 +788,10 @@ namespace CysaTra
 
 		public void RaisePostBackEvent( string eventArgument )
 		{
+			// Validates on the server too, as client validation may not have run.
+			if ( CausesValidation )
+				Page.Validate( ValidationGroup );
+
 			if ( Click != null )
 				Click( this, EventArgs.Empty );
 
