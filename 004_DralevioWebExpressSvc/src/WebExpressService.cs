@@ -21,6 +21,7 @@ namespace Dralevio.WebExpress.Svc
 		private k_WebApplication mk_WebApplication;
 		private SecurityIdentifier mk_UserSid;
 		private FileSystemWatcher mk_ConfigWatcher;
+		private readonly object mk_Lock = new object();
 
 		public k_WebExpressService()
 		{
@@ -64,9 +65,10 @@ namespace Dralevio.WebExpress.Svc
 		}
 
 		/// <summary>
-		/// Keeps the application running after it unloads itself.
+		/// Keeps the application running after it unloads itself, unless a stop or a restart has
+		/// replaced it in between.
 		/// </summary>
-		private void OnWebUnloaded(object sender, EventArgs e) { mk_WebApplication.Start(); }
+		private void OnWebUnloaded(object sender, EventArgs e) { lock (mk_Lock) { if (mk_WebApplication == sender) { mk_WebApplication.Start(); } } }
 
 		public void Start()
 		{
@@ -102,35 +104,46 @@ namespace Dralevio.WebExpress.Svc
 
 		protected override void OnStop()
 		{
-			// Does nothing, not even base.OnStop, when the application was never started.
-			if (mk_WebApplication == null)  { return; }
-			if (mk_ConfigWatcher != null)
+			lock (mk_Lock)
 			{
-				// Events are disabled before unhooking, so no change handler runs during teardown.
-				mk_ConfigWatcher.EnableRaisingEvents = false;
-				mk_ConfigWatcher.Changed -= ConfigFile_Changed;
-				mk_ConfigWatcher.Dispose(); mk_ConfigWatcher = null;
+				// Does nothing, not even base.OnStop, when the application was never started.
+				if (mk_WebApplication == null)  { return; }
+				if (mk_ConfigWatcher != null)
+				{
+					// Events are disabled before unhooking, so no change handler runs during teardown.
+					mk_ConfigWatcher.EnableRaisingEvents = false;
+					mk_ConfigWatcher.Changed -= ConfigFile_Changed;
+					mk_ConfigWatcher.Dispose(); mk_ConfigWatcher = null;
+				}
+
+				// The handler is detached before Stop, so an Unloaded raised while stopping cannot
+				// restart the app.
+				mk_WebApplication.Unloaded -= OnWebUnloaded;
+				mk_WebApplication.Stop(); mk_WebApplication = null;
+
+				// The next Start reads freshly loaded configuration.
+				k_WebExpressSection.RefreshDefault();
+
+				base.OnStop();
 			}
-
-			// The handler is detached before Stop, so an Unloaded raised while stopping cannot
-			// restart the app.
-			mk_WebApplication.Unloaded -= OnWebUnloaded;
-			mk_WebApplication.Stop(); mk_WebApplication = null;
-
-			// The next Start reads freshly loaded configuration.
-			k_WebExpressSection.RefreshDefault();
-
-			base.OnStop();
 		}
 
+		/// <summary>
+		/// Runs on a pool thread; the lock keeps a stop or another change from running in between,
+		/// and a change that comes after a stop restarts nothing.
+		/// </summary>
 		private void ConfigFile_Changed(object sender, FileSystemEventArgs e)
 		{
-			// The URL is captured now because OnStop sets mk_WebApplication to null.
-			string ls_PreviosExtension = mk_WebApplication.WebHost.GetAppUrl(mk_WebApplication);
-			OnStop();
-			// Access is moved between stop and start, using the SID found on the previous run.
-			EnsureListenerAccess(ls_PreviosExtension, mk_UserSid);
-			OnStart(new string[0]);
+			lock (mk_Lock)
+			{
+				if (mk_WebApplication == null) { return; }
+				// The URL is captured now because OnStop sets mk_WebApplication to null.
+				string ls_PreviosExtension = mk_WebApplication.WebHost.GetAppUrl(mk_WebApplication);
+				OnStop();
+				// Access is moved between stop and start, using the SID found on the previous run.
+				EnsureListenerAccess(ls_PreviosExtension, mk_UserSid);
+				OnStart(new string[0]);
+			}
 		}
 	}
 
@@ -254,6 +267,9 @@ namespace Dralevio.WebExpress.Svc
 			// Settings written here are read back at runtime and by OnAfterUninstall, which
 			// decides GAC removal from "publishCoreLib".
 			var lk_Config = ConfigurationManager.OpenExeConfiguration(ConfigurationUserLevel.None);
+			// Settings left by an earlier install are replaced; Add would join the values with a comma.
+			lk_Config.AppSettings.Settings.Remove("publishCoreLib");
+			lk_Config.AppSettings.Settings.Remove("cipher");
 			if (!lb_PublishCoreLib)
 			{
 				lk_Config.AppSettings.Settings.Add("publishCoreLib", "false");
