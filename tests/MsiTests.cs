@@ -57,7 +57,7 @@ public class MsiTests
 
         routines.PrepareInstall(key, 7);
         Assert.True(routines.StartInstall("X=0"));
-        Assert.Contains(status, t => t.Contains("(X=0,A=1,B=2 USERLANGUAGE=")); // msi.dll's ActionStart names the command line
+        Assert.Contains(status, t => t.Contains("(X=0 A=1 B=2 USERLANGUAGE=")); // msi.dll's ActionStart names the command line
         Assert.Equal(new[] { "next Hot,spot", "done Hot,spot", "next Driver", "done Driver" }, events);
         Assert.Equal("1", Value("Installed"));
         Assert.Equal("7", Value("Build"));
@@ -132,6 +132,10 @@ public class MsiTests
         var update = Routines();
         update.PrepareUpdate(key);
         Assert.Equal(new[] { "Old", "A,B", "S" }, update.MSIFiles.ConvertAll(f => f.Caption));
+
+        update.MSIFiles.RemoveAt(0);
+        update.PrepareUninstallWhenFilesAreLeft(key);
+        Assert.Equal("|Old,Desc,/p/old.msi|EXE,E,F,/p/u.sh,-x[²³{}]y,False", Value("InstalledFiles"));
     }
 
     [Fact]
@@ -162,6 +166,20 @@ public class MsiTests
     }
 
     [Fact]
+    public void LanguageSelectKeepsTheCultureWhenNoneIsChosen()
+    {
+        var culture = System.Threading.Thread.CurrentThread.CurrentUICulture;
+        System.Threading.Thread.CurrentThread.CurrentCulture = new System.Globalization.CultureInfo("fi-FI"); // not offered: nothing preselected
+        try
+        {
+            using (var dialog = new LanguageSelect(typeof(MSI.Resources.Language)))
+                typeof(LanguageSelect).GetMethod("OKBtn_Click", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(dialog, new object[] { null, EventArgs.Empty });
+            Assert.Same(culture, System.Threading.Thread.CurrentThread.CurrentUICulture);
+        }
+        finally { System.Threading.Thread.CurrentThread.CurrentCulture = culture; }
+    }
+
+    [Fact]
     public void ExeStepIsSkippedWhenTheProductIsThere()
     {
         Directory.CreateDirectory(dir);
@@ -175,5 +193,11 @@ public class MsiTests
         while (!exe.ExecutableReady) System.Threading.Thread.Sleep(50);
         Assert.Equal(0, exe.ExitCode);
         Assert.Single(File.ReadAllLines(Path.Combine(dir, "setup.log")));
+
+        // A setup that is not there fails the install.
+        var routines = Routines();
+        routines.MSIFiles.Add(new k_InstallerSettingsEXEFile { FileName = Path.Combine(dir, "missing.sh"), Caption = "Missing" });
+        Assert.False(routines.StartInstall(""));
+        Assert.Equal("error Missing ", events[events.Count - 1]);
     }
 }

@@ -109,7 +109,8 @@ namespace MSI
             }
 
             // Blocks until a button handler sets DialogResult.
-            return lk_MessageBox.ShowDialog();
+            try { return lk_MessageBox.ShowDialog(); }
+            finally { lk_MessageBox.Dispose(); }
         }
 
         private void CustomMessageBox_Load(object sender, EventArgs e)

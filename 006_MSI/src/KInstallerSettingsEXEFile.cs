@@ -199,11 +199,17 @@ namespace MSI
                 }
 
                 mi_ExitCode = lk_Process.ExitCode;
+                lk_Process.Dispose();
+            }
+            catch (Exception)
+            {
+                // A setup that cannot start counts as failed; the exception would end the whole
+                // installer on this pool thread.
+                mi_ExitCode = -1;
             }
             finally
             {
                 // Marked ready even when the start throws, so a poller does not wait forever.
-                // ExitCode is then unchanged.
                 mb_ExecutableReady = true; 
             }
         }

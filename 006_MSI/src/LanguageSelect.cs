@@ -65,15 +65,15 @@ namespace MSI
 
 		public static void Show(Type ak_RessourceType)
 		{
-			LanguageSelect ls = new LanguageSelect(ak_RessourceType);
-			ls.ShowDialog();
+			using (LanguageSelect ls = new LanguageSelect(ak_RessourceType))
+				ls.ShowDialog();
 		}
 
 		void OKBtn_Click(object sender, EventArgs e)
 		{
 			// Only the calling thread's UI culture changes; resources looked up afterwards on this
-			// thread use it.
-			Thread.CurrentThread.CurrentUICulture = this.LanguageDrp.SelectedItem as CultureInfo;
+			// thread use it. With nothing chosen it stays as it is.
+			Thread.CurrentThread.CurrentUICulture = this.LanguageDrp.SelectedItem as CultureInfo ?? Thread.CurrentThread.CurrentUICulture;
 
 			// Must be set before Close, because Close raises FormClosing before it returns.
 			this.mb_OKButtonClosing = true;

@@ -78,8 +78,8 @@ namespace MSI
 			else
 			{
 				// A second command for the same package is appended, e.g. "A" then "B" gives
-				// "A,B".
-				mk_AdditionalCommandlines[as_Msi] = String.Format("{0},{1}", mk_AdditionalCommandlines[as_Msi], as_Command);
+				// "A B".
+				mk_AdditionalCommandlines[as_Msi] = String.Format("{0} {1}", mk_AdditionalCommandlines[as_Msi], as_Command);
 			}
 		}
 
@@ -412,6 +412,7 @@ namespace MSI
 				// Entries of packages not in MSIFiles stay in the written value.
 				key.SetValue("StartMenuEntrys", starmenuentrys);
 			}
+			key.Close();
 		}
 
 		private bool StartUninstall(string as_Parameters)
@@ -576,6 +577,7 @@ namespace MSI
 					}
 				}
 			}
+			key.Close();
 		}
 
 		public void PrepareUpdate(string as_PathToRegistry)
@@ -617,6 +619,7 @@ namespace MSI
 					}
 				}
 			}
+			key.Close();
 		}
 
 		private k_InstallerSettingsFile ExtractInstallFile(string[] ak_InstallFile)
@@ -676,10 +679,12 @@ namespace MSI
 					bool b_existing = false;
 
 					string[] s = file.Split(new char[] { ',' });
+					// Untagged records of older installs hold the file as their third field.
+					string ls_File = s[0] != "MSI" && s[0] != "EXE" ? s[2] : s[3];
 
 					foreach(k_InstallerSettingsFile mkMSI in this.mk_MSIFiles)
 					{
-						if(mkMSI.FileName.Contains(s[3]) || s[3].Contains(mkMSI.FileName))
+						if(mkMSI.FileName.Contains(ls_File) || ls_File.Contains(mkMSI.FileName))
 						{
 							b_existing = true;
 						}
@@ -693,6 +698,7 @@ namespace MSI
 
 				key.SetValue("InstalledFiles", sb_installedFiles.ToString());
 			}
+			key.Close();
 		}
 
 		private string AddFileToRegistyString(k_InstallerSettingsFile ak_File)
@@ -736,6 +742,7 @@ namespace MSI
 			}
 
 			key.SetValue("InstalledFiles", installedFiles.ToString());
+			key.Close();
 		}
 
 		private void DoRollback(List<k_InstallerSettingsFile> ak_InstallationsFiles, string as_CommandLine)
@@ -796,6 +803,10 @@ namespace MSI
 				}
 				catch
 				{ }
+				finally
+				{
+					process.Dispose();
+				}
 			}
 
 			return false;

@@ -20,8 +20,8 @@ namespace MSI
             try
             {
                 // Example: "A=1" plus an extra entry "B=2" under FileName, with LCID 1031, gives
-                // "A=1,B=2 USERLANGUAGE=1031".
-                string ls_Commandline = string.Format("{0}{1} USERLANGUAGE={2}", as_CommandLine, ak_AdditionalCommandline.ContainsKey(FileName) ? string.Format(",{0}", ak_AdditionalCommandline[FileName]) : string.Empty, System.Threading.Thread.CurrentThread.CurrentUICulture.LCID);
+                // "A=1 B=2 USERLANGUAGE=1031".
+                string ls_Commandline = string.Format("{0}{1} USERLANGUAGE={2}", as_CommandLine, ak_AdditionalCommandline.ContainsKey(FileName) ? string.Format(" {0}", ak_AdditionalCommandline[FileName]) : string.Empty, System.Threading.Thread.CurrentThread.CurrentUICulture.LCID);
 
                 lk_Package.Install(ls_Commandline);
             }
@@ -53,7 +53,18 @@ namespace MSI
             else
             {
                 Package lk_Package = new Package(FileName);
-                lk_Package.Install("REMOVE=ALL");
+                try
+                {
+                    lk_Package.Install("REMOVE=ALL");
+                }
+                catch (Win32Exception lk_Win32Exception)
+                {
+                    // A removal that only asks for a restart has succeeded.
+                    if (lk_Win32Exception.NativeErrorCode != ERROR_SUCCESS_REBOOT_REQUIRED)
+                    {
+                        throw;
+                    }
+                }
             }
         }
     }
