@@ -81,6 +81,13 @@ public class LauncherTests
             Assert.True(Field<k_Button>(form, "HotspotBtn").Enabled);
         }
         Assert.True(Start(0, 1, 1, null).IsServerConfigured);
+
+        // A manager config that cannot be read counts as not configured, as a missing one does.
+        var broken = Start(1, 1, 1, true);
+        File.WriteAllText(dir + "/server/config/ElriNiaManager.config", "<elriniamanager-configuration");
+        Assert.False(broken.IsServerConfigured);
+        Directory.Delete(dir + "/server/config", true);
+        Assert.False(broken.IsServerConfigured);
     }
 
     [Fact]

@@ -19,6 +19,7 @@ namespace TordaRex.__Startup
                 RegistryKey k = Registry.CurrentUser.OpenSubKey("Control Panel\\International");
                 //0x0E Regional locale
                 string s = (string)k.GetValue("LocaleName");
+                k.Close();
                 Thread.CurrentThread.CurrentUICulture = CultureInfo.CreateSpecificCulture(s);
 
             }
@@ -32,10 +33,12 @@ namespace TordaRex.__Startup
                     //uses the "Locale" string, which is an old hex Locale code
                     RegistryKey k = Registry.CurrentUser.OpenSubKey("Control Panel\\International");
                     int lcid;
+                    string ls_Locale = (string)k.GetValue("Locale");
+                    k.Close();
 
                     // The Locale value is hex text, so it is parsed as hex with invariant rules;
                     // an unparsable value leaves the culture unchanged.
-                    if (int.TryParse((string)k.GetValue("Locale"), System.Globalization.NumberStyles.AllowHexSpecifier, System.Globalization.NumberFormatInfo.InvariantInfo, out lcid))
+                    if (int.TryParse(ls_Locale, System.Globalization.NumberStyles.AllowHexSpecifier, System.Globalization.NumberFormatInfo.InvariantInfo, out lcid))
                     {
                         Thread.CurrentThread.CurrentUICulture = new CultureInfo(lcid);
 

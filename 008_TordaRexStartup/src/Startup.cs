@@ -18,11 +18,11 @@ namespace TordaRex.__Startup
             HotspotBtn.LabelText = Properties.Resources.HotSpotConfiguration;
             TicketStationBtn.LabelText = Properties.Resources.TicketStationConfiguration;
 
-            // Each flag must be a DWORD; 1 means installed and any other value counts as not
-            // installed.
-            int server = (int)Microsoft.Win32.Registry.GetValue("HKEY_LOCAL_MACHINE\\SOFTWARE\\DRALEVIO\\ElriNia", "ServerInstalled", 0);
-            int lorsatro = (int)Microsoft.Win32.Registry.GetValue("HKEY_LOCAL_MACHINE\\SOFTWARE\\DRALEVIO\\ElriNia", "LorsaTroInstalled", 0);
-            int ticketstation = (int)Microsoft.Win32.Registry.GetValue("HKEY_LOCAL_MACHINE\\SOFTWARE\\DRALEVIO\\ElriNia", "TicketStationInstalled", 0);
+            // Each flag must be a DWORD; 1 means installed and any other value, or no key at all,
+            // counts as not installed.
+            int server = (int)(Microsoft.Win32.Registry.GetValue("HKEY_LOCAL_MACHINE\\SOFTWARE\\DRALEVIO\\ElriNia", "ServerInstalled", 0) ?? 0);
+            int lorsatro = (int)(Microsoft.Win32.Registry.GetValue("HKEY_LOCAL_MACHINE\\SOFTWARE\\DRALEVIO\\ElriNia", "LorsaTroInstalled", 0) ?? 0);
+            int ticketstation = (int)(Microsoft.Win32.Registry.GetValue("HKEY_LOCAL_MACHINE\\SOFTWARE\\DRALEVIO\\ElriNia", "TicketStationInstalled", 0) ?? 0);
 
             ManagerBtn.AppearDisabled = server != 1;
             HotspotBtn.AppearDisabled = lorsatro != 1;
@@ -106,9 +106,9 @@ namespace TordaRex.__Startup
         {
             get
             {
-                int server = (int)Microsoft.Win32.Registry.GetValue("HKEY_LOCAL_MACHINE\\SOFTWARE\\DRALEVIO\\ElriNia", "ServerInstalled", 0);
+                int server = (int)(Microsoft.Win32.Registry.GetValue("HKEY_LOCAL_MACHINE\\SOFTWARE\\DRALEVIO\\ElriNia", "ServerInstalled", 0) ?? 0);
 
-                if (ms_ServerInstallDir == string.Empty || server == 0)
+                if (ms_ServerInstallDir == string.Empty || server != 1)
                     return true;
 
                 try
@@ -129,7 +129,8 @@ namespace TordaRex.__Startup
                     return true;
 
                 }
-                catch (FileNotFoundException ) 
+                // A missing folder or file, or one that cannot be read or parsed, is not configured.
+                catch (Exception )
                 {
                     return false;
                 }

@@ -121,9 +121,9 @@ namespace TordaRex.__Startup
 
                 if (value == false)
                 {
-                    // Capture is true while a mouse button is held on the control, so re-enabling
-                    // mid-press shows the hover image.
-                    if ( Capture == true)
+                    // Capture is true while a mouse button is held on the control or on the label
+                    // that fills it, so re-enabling mid-press shows the hover image.
+                    if ( Capture == true || mk_ButtonLbl.Capture == true)
                         BackgroundImage = mk_OverImage;
 
                     else
