@@ -102,6 +102,11 @@ public class WizardTests
     [Fact]
     public void AdapterChoiceRules()
     {
+        // With nothing saved, the hotspot adapter is not the one preselected as the internet card.
+        Registry.LocalMachine.DeleteSubKeyTree(@"SOFTWARE\DRALEVIO\ElriNia\LorsatroConfig", false);
+        var fresh = LoadedPage();
+        Assert.NotEqual(Field<ComboBox>(fresh, "ChooseCardDrp").SelectedValue, Field<ComboBox>(fresh, "ChooseLorsatroDrp").SelectedValue);
+
         var page = HotspotPage("id-wlan0");
         var pre = Field<RadioButton>(page, "PreRdo");
         var manual = Field<RadioButton>(page, "ManualRdo");

@@ -89,11 +89,13 @@ namespace WizardPages
             processStartInfo.CreateNoWindow = true;
             Process process = Process.Start(processStartInfo);
             process.WaitForExit(30000);
+            process.Close();
             processStartInfo = new ProcessStartInfo("netsh.exe", string.Format("advfirewall firewall add rule name=\"Allow HTTP Connections\" protocol=TCP dir=in localport=80 action=allow"));
             processStartInfo.WindowStyle = ProcessWindowStyle.Hidden;
             processStartInfo.CreateNoWindow = true;
             process = Process.Start(processStartInfo);
             process.WaitForExit(30000);
+            process.Close();
             // In manual mode no adapter setup runs, so mb_Error keeps its initial false and the
             // finish page follows.
             if (!ManualRdo.Checked)
@@ -258,7 +260,7 @@ namespace WizardPages
                 ChooseLorsatroDrp.DisplayMember = "Name";
                 ChooseLorsatroDrp.ValueMember = "Name";
                 ChooseLorsatroDrp.DataSource = list.ToArray();
-                if (ChooseCardDrp.SelectedValue == ChooseLorsatroDrp.SelectedValue && ChooseCardDrp.SelectedIndex != 0 && ChooseLorsatroDrp.Items.Count > ChooseLorsatroDrp.SelectedIndex + 1)
+                if (ChooseCardDrp.SelectedValue == ChooseLorsatroDrp.SelectedValue && ChooseCardDrp.SelectedIndex != -1 && ChooseLorsatroDrp.Items.Count > ChooseLorsatroDrp.SelectedIndex + 1)
                 {
                     ChooseLorsatroDrp.SelectedIndex++;
                 }
@@ -373,6 +375,7 @@ namespace WizardPages
             processStartInfo.CreateNoWindow = true;
             Process process = Process.Start(processStartInfo);
             process.WaitForExit(30000);
+            process.Close();
             if (lk_Interface != null)
             {
                 // Quotes are removed so the name cannot end the quoted netsh argument early.
@@ -381,6 +384,7 @@ namespace WizardPages
                 processStartInfo.CreateNoWindow = true;
                 process = Process.Start(processStartInfo);
                 process.WaitForExit(30000);
+                process.Close();
             }
         }
 
