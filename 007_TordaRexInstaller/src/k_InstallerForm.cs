@@ -123,6 +123,11 @@ namespace TordaRex.__Installer
 
             string as_Directory = Path.GetDirectoryName(Application.ExecutablePath);
 
+            // Made first, so the constructor finds them even when the file is not read.
+            mk_SavedValues = new Dictionary<string, string>();
+
+            mk_WizardPages = new Dictionary<int, IWizardPage>();
+
             // Read from files.config beside the executable, not from the current directory.
             using (XmlReader reader = XmlReader.Create(string.Format(@"{0}\files.config", as_Directory)))
             {
@@ -137,16 +142,14 @@ namespace TordaRex.__Installer
                 mk_Settings = serializer.Deserialize(reader) as k_InstallerSettings;
             }
 
-            mk_SavedValues = new Dictionary<string, string>();
-
-            mk_WizardPages = new Dictionary<int, IWizardPage>();
             // Only the first WizardPages entry is used.
             k_InstallerSettingsWizardPages lk_WizardPages = mk_Settings.WizardPages[0];
             foreach (r_WizardPagesTypes wp in lk_WizardPages.WizardPagesTypes)
             {
-                // The type needs a public parameterless constructor. Instances that are not
-                // IWizardPage are skipped.
-                IWizardPage lk_CurrentPage = Activator.CreateInstance(LoadType(lk_WizardPages.AssemblyToLoadFrom, wp.ms_TypeName, typeof(IWizardPage)), false) as IWizardPage;
+                // The type needs a public parameterless constructor. Types that are not found or
+                // are not IWizardPage are skipped.
+                Type lk_PageType = LoadType(lk_WizardPages.AssemblyToLoadFrom, wp.ms_TypeName, typeof(IWizardPage));
+                IWizardPage lk_CurrentPage = lk_PageType != null ? Activator.CreateInstance(lk_PageType, false) as IWizardPage : null;
 
                 if (lk_CurrentPage != null)
                 {
