@@ -410,11 +410,21 @@ namespace LanveTo
 		}
 
 		/// <summary>
-		/// Only suppresses finalization; advised sinks are unadvised solely through the remove
-		/// methods.
+		/// Unadvises the sinks still advised and releases the connection point.
 		/// </summary>
 		public void Dispose()
 		{
+			lock(this)
+			{
+				if (m_ConnectionPoint != null)
+				{
+					foreach (_IWelbeViaClientComEvents_SinkHelper SinkHelper in m_aEventSinkHelpers)
+						m_ConnectionPoint.Unadvise(SinkHelper.m_dwCookie);
+					System.Runtime.InteropServices.Marshal.ReleaseComObject(m_ConnectionPoint);
+					m_ConnectionPoint = null;
+					m_aEventSinkHelpers = null;
+				}
+			}
 			System.GC.SuppressFinalize(this);
         }
 
