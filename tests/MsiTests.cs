@@ -168,15 +168,17 @@ public class MsiTests
     [Fact]
     public void LanguageSelectKeepsTheCultureWhenNoneIsChosen()
     {
-        var culture = System.Threading.Thread.CurrentThread.CurrentUICulture;
-        System.Threading.Thread.CurrentThread.CurrentCulture = new System.Globalization.CultureInfo("fi-FI"); // not offered: nothing preselected
+        var thread = System.Threading.Thread.CurrentThread;
+        var culture = thread.CurrentCulture;
+        var uiCulture = thread.CurrentUICulture;
+        thread.CurrentCulture = new System.Globalization.CultureInfo("fi-FI"); // not offered: nothing preselected
         try
         {
             using (var dialog = new LanguageSelect(typeof(MSI.Resources.Language)))
                 typeof(LanguageSelect).GetMethod("OKBtn_Click", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(dialog, new object[] { null, EventArgs.Empty });
-            Assert.Same(culture, System.Threading.Thread.CurrentThread.CurrentUICulture);
+            Assert.Same(uiCulture, thread.CurrentUICulture);
         }
-        finally { System.Threading.Thread.CurrentThread.CurrentCulture = culture; }
+        finally { thread.CurrentCulture = culture; }
     }
 
     [Fact]

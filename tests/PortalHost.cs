@@ -59,9 +59,11 @@ public class PortalHost : IDisposable
     public int RemotePostBack(string page, string form)
     {
         object aspNet = typeof(k_WebApplication).GetField("mk_AspNetHost", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance).GetValue(App);
-        var request = new k_RequestData { Verb = "POST", Path = App.VirtDir.TrimEnd('/') + "/" + page, Query = "", RawUrl = App.VirtDir.TrimEnd('/') + "/" + page, Protocol = "HTTP/1.1",
-            RemoteAddress = "192.168.137.20", RemotePort = 50000, LocalAddress = "192.168.137.1", LocalPort = 80, Body = Encoding.UTF8.GetBytes(form),
-            Headers = new[] { new[] { "Content-Type", "application/x-www-form-urlencoded" }, new[] { "Content-Length", Encoding.UTF8.GetByteCount(form).ToString() } } };
+        string path = App.VirtDir.TrimEnd('/') + "/" + page;
+        byte[] body = Encoding.UTF8.GetBytes(form);
+        var request = new k_RequestData { Verb = "POST", Path = path, Query = "", RawUrl = path, Protocol = "HTTP/1.1",
+            RemoteAddress = "192.168.137.20", RemotePort = 50000, LocalAddress = "192.168.137.1", LocalPort = 80, Body = body,
+            Headers = new[] { new[] { "Content-Type", "application/x-www-form-urlencoded" }, new[] { "Content-Length", body.Length.ToString() } } };
         return ((k_ResponseData)aspNet.GetType().GetMethod("ProcessRequest").Invoke(aspNet, new object[] { request })).Status;
     }
 
