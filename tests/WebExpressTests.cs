@@ -48,7 +48,7 @@ public class WebExpressTests
     public void RunsAsAServiceUntilTerminated()
     {
         string root = TestSetup.Repo;
-        var service = System.Diagnostics.Process.Start(new System.Diagnostics.ProcessStartInfo("bash", "004_DralevioWebExpressSvc/start.sh service") { WorkingDirectory = root, UseShellExecute = false });
+        var service = System.Diagnostics.Process.Start(new System.Diagnostics.ProcessStartInfo("bash", "Dralevio.WebExpress.Svc/start.sh service") { WorkingDirectory = root, UseShellExecute = false });
         try
         {
             int status = 0;
@@ -81,7 +81,7 @@ public class WebExpressTests
         string root = TestSetup.Repo;
         string dir = Path.Combine(TestSetup.Root, "webexpress-" + Guid.NewGuid().ToString("N"));
         Directory.CreateDirectory(dir);
-        foreach (string file in Directory.GetFiles(Path.Combine(root, "004_DralevioWebExpressSvc/bin/Debug/net48")))
+        foreach (string file in Directory.GetFiles(Path.Combine(root, "Dralevio.WebExpress.Svc/bin/Debug/net48")))
             File.Copy(file, Path.Combine(dir, Path.GetFileName(file)));
         string config = Path.Combine(dir, "Dralevio.WebExpress.Svc.exe.config");
         int port = TestSetup.FreePort(), moved = TestSetup.FreePort();

@@ -60,7 +60,7 @@ public class WizardTests
     /// <summary>Runs the wizard window in its own folder, where it reads files.config, and plays the actions.</summary>
     static string[] Wizard(params string[] args)
     {
-        string dir = Path.Combine(TestSetup.Repo, "007_TordaRexInstaller/bin/Debug/net48");
+        string dir = Path.Combine(TestSetup.Repo, "TordaRex.__Installer/bin/Debug/net48");
         var info = new ProcessStartInfo("mono", "WizardDriver.exe " + string.Join(" ", args.Select(a => "\"" + a + "\"")))
         { WorkingDirectory = dir, UseShellExecute = false, RedirectStandardOutput = true };
         using (var process = Process.Start(info))

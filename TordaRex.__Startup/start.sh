@@ -1,6 +1,6 @@
 #!/usr/bin/env bash
 # Starts the launcher under Xvfb with the HKLM ElriNia values of a try, kept in out/launcher.
-# Usage: 008_TordaRexStartup/start.sh SERVER HOTSPOT TICKETSTATION CONFIGD [ARG]
+# Usage: TordaRex.__Startup/start.sh SERVER HOTSPOT TICKETSTATION CONFIGD [ARG]
 #   the first three are the installed flags (1 or 0), CONFIGD is 1, 0 (no Configd) or none (no
 #   manager config); ARG is the launcher's numeric start argument. Each program it starts is a
 #   small script at its real path that notes in out/launcher/ran.log that it ran.
@@ -28,4 +28,4 @@ cat > "$out/registry/LocalMachine/software/dralevio/elrinia/values.xml" <<XML
 XML
 export DISPLAY=${DISPLAY:-:99} MONO_IOMAP=all MONO_REGISTRY_PATH=$out/registry
 pgrep -f "Xvfb $DISPLAY" >/dev/null || { rm -f "/tmp/.X${DISPLAY#:}-lock" "/tmp/.X11-unix/X${DISPLAY#:}"; Xvfb "$DISPLAY" -screen 0 1024x768x24 >/dev/null 2>&1 & sleep 1; }
-exec mono 008_TordaRexStartup/bin/Debug/net48/TordaRex.__Startup.exe ${5:+"$5"}
+exec mono TordaRex.__Startup/bin/Debug/net48/TordaRex.__Startup.exe ${5:+"$5"}

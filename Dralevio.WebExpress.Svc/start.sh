@@ -2,7 +2,7 @@
 # Runs WebExpress serving the portal (out/site), with the data a run needs in out/portal:
 # HKLM\SOFTWARE\DRALEVIO\ElriNia\LorsaTroInstallDir (through MONO_REGISTRY_PATH), the portal's
 # config file under that folder, and the netsh stand-in on PATH (its log: out/portal/netsh.log).
-# Usage: 004_DralevioWebExpressSvc/start.sh /console | service | /install [...] | /uninstall
+# Usage: Dralevio.WebExpress.Svc/start.sh /console | service | /install [...] | /uninstall
 set -e
 cd "$(dirname "$0")/.."
 out=$PWD/out/portal
@@ -25,7 +25,7 @@ config=$out/install/Config/Config/WelbeViaClientComConfig.config
 </c:WelbeViaClientConfig-configuration>
 XML
 export MONO_IOMAP=all MONO_REGISTRY_PATH=$out/registry NETSH_LOG=$out/netsh.log PATH=$PWD/stubs/netsh:$PATH
-cd 004_DralevioWebExpressSvc/bin/Debug/net48
+cd Dralevio.WebExpress.Svc/bin/Debug/net48
 if [ "$1" = service ]; then
   rm -f "$out/webexpress.lock"
   exec mono-service --no-daemon -l:"$out/webexpress.lock" Dralevio.WebExpress.Svc.exe
