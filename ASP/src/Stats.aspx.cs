@@ -49,11 +49,11 @@ namespace ASP {
                 LoadString();
                 ClientsRpt.DataSource = Global.Clients.Values;
                 ClientsRpt.DataBind();
-                string version  = 
+                string adapter  = 
                     Global.Driver.IsInitialized ? Global.Driver.Adapter : Global.ElriNia.LoadString(40011);
                 InfoDiv.InnerHtml = String.Format(Global.
                     ElriNia.LoadString(40010),
-                    Global.Gateway, version);
+                    Global.Gateway, adapter);
             }
         }
         

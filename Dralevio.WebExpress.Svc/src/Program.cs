@@ -26,9 +26,9 @@ namespace Dralevio.WebExpress.Svc
 
 		static void AppDomain_OnUnhandledException(object sender, UnhandledExceptionEventArgs e)
 		{
-			var ls_Exception = (Exception)e.ExceptionObject;
+			var lk_Exception = (Exception)e.ExceptionObject;
 			// Routes the crash to every configured trace listener.
-			Trace.Fail(ls_Exception.Message, ls_Exception.ToString());
+			Trace.Fail(lk_Exception.Message, lk_Exception.ToString());
 		}
 
 		static int ConsoleMain()

@@ -316,11 +316,11 @@ namespace MSI
 			// Tokens containing ':' are field labels and are skipped; every other token takes the
 			// next slot, unparsable or empty ones as 0. E.g. "1: 2 2: 1500 3: 0" gives [2, 1500,
 			// 0, 0, 0]. The method always returns true.
-			foreach (string ls_ProgressData2 in ls_ProgressData)
+			foreach (string ls_Field in ls_ProgressData)
 			{
-				if (!ls_ProgressData2.Contains(":"))
+				if (!ls_Field.Contains(":"))
 				{
-					Int32.TryParse(ls_ProgressData2, NumberStyles.Integer, NumberFormatInfo.InvariantInfo, out li_ProgressInts[i++]);
+					Int32.TryParse(ls_Field, NumberStyles.Integer, NumberFormatInfo.InvariantInfo, out li_ProgressInts[i++]);
 				}
 			}
 
@@ -548,9 +548,9 @@ namespace MSI
 				// "EXE,caption,description,uninstallfile,uninstallparams,optional"; untagged ones
 				// are "caption,description,file" MSI records.
 				string installedFiles = (string)files.Substring((1));
-				string[] files2 = installedFiles.Split(new char[] { '|' });
+				string[] records = installedFiles.Split(new char[] { '|' });
 
-				foreach (string file in files2)
+				foreach (string file in records)
 				{
 					string[] installFile = file.Split(new char[] { ',' });
 
@@ -592,9 +592,9 @@ namespace MSI
 				this.mk_MSIFiles = new List<k_InstallerSettingsFile>();
 
 				string installedFiles = (string)files.Substring((1));
-				string[] files2 = installedFiles.Split(new char[] { '|' });
+				string[] records = installedFiles.Split(new char[] { '|' });
 
-				foreach (string file in files2)
+				foreach (string file in records)
 				{
 					string[] installFile = file.Split(new char[] { ',' });
 

@@ -91,14 +91,14 @@ namespace TordaRex.__Startup
 
         private void SingleInstanceApplication_Startup(object sender, StartupEventArgs e)
         {
-            int winhandle = -1;
+            int startconfig = -1;
 
-            // Only a single argument that parses as an integer counts as a window handle to
-            // reconnect to; anything else starts fresh with -1.
-            if (e.CommandLine.Count == 1 && Int32.TryParse(e.CommandLine[0], out  winhandle))
+            // Only a single argument that parses as an integer picks the part to start
+            // (EStartConfiguration); anything else starts with -1, none.
+            if (e.CommandLine.Count == 1 && Int32.TryParse(e.CommandLine[0], out  startconfig))
             {
-                //we have reconnected to ourselves the winhandle of the window is given as an argument
-                MainForm = new Startup(winhandle);
+                //the part to start is given as an argument
+                MainForm = new Startup(startconfig);
             }
             else
             {

@@ -106,13 +106,13 @@ namespace WizardPages
                 ManualRdo.Enabled = false;
                 PreRdo.Enabled = false;
                 ChangChk.Enabled = false;
-                List<NetworkInterface> list = new List<NetworkInterface>();
+                List<NetworkInterface> adapters = new List<NetworkInterface>();
                 // The order is a contract with WorkingThreadProc: index 0 is the hotspot adapter
                 // and index 1 is the internet adapter. An empty selection adds null, which makes
                 // that worker step fail.
-                list.Add(ChooseLorsatroDrp.SelectedItem as NetworkInterface);
-                list.Add(ChooseCardDrp.SelectedItem as NetworkInterface);
-                ThreadPool.QueueUserWorkItem(WorkingThreadProc, list);
+                adapters.Add(ChooseLorsatroDrp.SelectedItem as NetworkInterface);
+                adapters.Add(ChooseCardDrp.SelectedItem as NetworkInterface);
+                ThreadPool.QueueUserWorkItem(WorkingThreadProc, adapters);
                 // The worker does the slow native calls. This loop keeps the UI painting with
                 // DoEvents until the worker sets mb_Completed.
                 while (!mb_Completed)
@@ -189,8 +189,8 @@ namespace WizardPages
             base.mk_Wizard.CancelBtn.Enabled = base.mk_Wizard.SavedValues.ContainsKey("ConfigOnly");
             base.mk_Wizard.PrevBtn.Enabled = false;
             NetworkInterface[] allNetworkInterfaces = NetworkInterface.GetAllNetworkInterfaces();
-            List<NetworkInterface> list = new List<NetworkInterface>();
-            string text = string.Empty;
+            List<NetworkInterface> adapters = new List<NetworkInterface>();
+            string cardName = string.Empty;
             try
             {
                 // This connects out to learn which local address the OS routes internet traffic
@@ -214,7 +214,7 @@ namespace WizardPages
                         }
                     }
                     // Null when the connect failed, so no adapter is preselected.
-                    IPEndPoint iPEndPoint = socket.LocalEndPoint as IPEndPoint;
+                    IPEndPoint localEndPoint = socket.LocalEndPoint as IPEndPoint;
                     NetworkInterface[] array = allNetworkInterfaces;
                     foreach (NetworkInterface networkInterface in array)
                     {
@@ -222,15 +222,15 @@ namespace WizardPages
                         // adapters are excluded. Both lists get the same set.
                         if (networkInterface.OperationalStatus == OperationalStatus.Up && !networkInterface.IsReceiveOnly && networkInterface.NetworkInterfaceType != NetworkInterfaceType.Loopback && networkInterface.NetworkInterfaceType != NetworkInterfaceType.Tunnel)
                         {
-                            list.Add(networkInterface);
+                            adapters.Add(networkInterface);
                             try
                             {
                                 UnicastIPAddressInformationCollection unicastAddresses = networkInterface.GetIPProperties().UnicastAddresses;
-                                foreach (UnicastIPAddressInformation item in unicastAddresses)
+                                foreach (UnicastIPAddressInformation address in unicastAddresses)
                                 {
-                                    if (iPEndPoint != null && iPEndPoint.Address.Equals(item.Address))
+                                    if (localEndPoint != null && localEndPoint.Address.Equals(address.Address))
                                     {
-                                        text = networkInterface.Name;
+                                        cardName = networkInterface.Name;
                                     }
                                 }
                             }
@@ -252,14 +252,14 @@ namespace WizardPages
                 // With ValueMember set to "Name", SelectedValue is the adapter name, which lets
                 // the match found above select its entry.
                 ChooseCardDrp.ValueMember = "Name";
-                ChooseCardDrp.DataSource = list.ToArray();
-                if (text != string.Empty)
+                ChooseCardDrp.DataSource = adapters.ToArray();
+                if (cardName != string.Empty)
                 {
-                    ChooseCardDrp.SelectedValue = text;
+                    ChooseCardDrp.SelectedValue = cardName;
                 }
                 ChooseLorsatroDrp.DisplayMember = "Name";
                 ChooseLorsatroDrp.ValueMember = "Name";
-                ChooseLorsatroDrp.DataSource = list.ToArray();
+                ChooseLorsatroDrp.DataSource = adapters.ToArray();
                 if (ChooseCardDrp.SelectedValue == ChooseLorsatroDrp.SelectedValue && ChooseCardDrp.SelectedIndex != -1 && ChooseLorsatroDrp.Items.Count > ChooseLorsatroDrp.SelectedIndex + 1)
                 {
                     ChooseLorsatroDrp.SelectedIndex++;
@@ -267,9 +267,9 @@ namespace WizardPages
                 // The saved choice is selected once both lists hold the adapters.
                 LoadValues();
             }
-            catch (Exception ex2)
+            catch (Exception ex)
             {
-                CustomMessageBox.Show(string.Format("{0}", ex2.Message), FindForm());
+                CustomMessageBox.Show(string.Format("{0}", ex.Message), FindForm());
             }
             return true;
         }
@@ -279,20 +279,20 @@ namespace WizardPages
             // A missing value reads as "False", so the preset mode is the default.
             ManualRdo.Checked = ((string)Microsoft.Win32.Registry.GetValue("HKEY_LOCAL_MACHINE\\SOFTWARE\\DRALEVIO\\ElriNia\\LorsatroConfig", "Manual", "False") == "True");
             SetNetworkDrps();
-            string text = (string)Microsoft.Win32.Registry.GetValue("HKEY_LOCAL_MACHINE\\SOFTWARE\\DRALEVIO\\ElriNia\\LorsatroConfig", "LorsatroDrp", string.Empty);
-            string text2 = (string)Microsoft.Win32.Registry.GetValue("HKEY_LOCAL_MACHINE\\SOFTWARE\\DRALEVIO\\ElriNia\\LorsatroConfig", "CardDrp", string.Empty);
-            foreach (NetworkInterface item in ChooseLorsatroDrp.Items)
+            string lorsatroName = (string)Microsoft.Win32.Registry.GetValue("HKEY_LOCAL_MACHINE\\SOFTWARE\\DRALEVIO\\ElriNia\\LorsatroConfig", "LorsatroDrp", string.Empty);
+            string cardName = (string)Microsoft.Win32.Registry.GetValue("HKEY_LOCAL_MACHINE\\SOFTWARE\\DRALEVIO\\ElriNia\\LorsatroConfig", "CardDrp", string.Empty);
+            foreach (NetworkInterface adapter in ChooseLorsatroDrp.Items)
             {
-                if (item.Name == text)
+                if (adapter.Name == lorsatroName)
                 {
-                    ChooseLorsatroDrp.SelectedItem = item;
+                    ChooseLorsatroDrp.SelectedItem = adapter;
                 }
             }
-            foreach (NetworkInterface item2 in ChooseCardDrp.Items)
+            foreach (NetworkInterface adapter in ChooseCardDrp.Items)
             {
-                if (item2.Name == text2)
+                if (adapter.Name == cardName)
                 {
-                    ChooseCardDrp.SelectedItem = item2;
+                    ChooseCardDrp.SelectedItem = adapter;
                 }
             }
         }
@@ -324,11 +324,11 @@ namespace WizardPages
 
         private void WorkingThreadProc(object ak_State)
         {
-            List<NetworkInterface> list = ak_State as List<NetworkInterface>;
+            List<NetworkInterface> adapters = ak_State as List<NetworkInterface>;
             try
             {
                 // Each step has its own try, so later steps still run after an earlier one fails.
-                if (!EnableLorsatro(list[0]))
+                if (!EnableLorsatro(adapters[0]))
                 {
                     mb_Error = true;
                 }
@@ -342,29 +342,29 @@ namespace WizardPages
             {
                 // The hotspot adapter gets the internal side of sharing, and the internet adapter
                 // gets the external side below.
-                if (!EnableICSSharingIntern(list[0]))
+                if (!EnableICSSharingIntern(adapters[0]))
                 {
                     mb_Error = true;
                 }
             }
-            catch (Exception e2)
+            catch (Exception e)
             {
-                CustomMessageBox.Show(string.Format("Error: {0} (EnableICSSharingIntern)", e2.Message));
+                CustomMessageBox.Show(string.Format("Error: {0} (EnableICSSharingIntern)", e.Message));
                 mb_Error = true;
             }
             try
             {
-                if (!EnableICSSharing(list[1]))
+                if (!EnableICSSharing(adapters[1]))
                 {
                     mb_Error = true;
                 }
             }
-            catch (Exception e3)
+            catch (Exception e)
             {
-                CustomMessageBox.Show(string.Format("Error: {0} (EnableICSSharing)", e3.Message));
+                CustomMessageBox.Show(string.Format("Error: {0} (EnableICSSharing)", e.Message));
                 mb_Error = true;
             }
-            InstallRouting(list[0]);
+            InstallRouting(adapters[0]);
             mb_Completed = true;
         }
 
@@ -392,7 +392,7 @@ namespace WizardPages
         {
         }
 
-        private void ManualRdi_CheckedChanged(object sender, EventArgs e)
+        private void ManualRdo_CheckedChanged(object sender, EventArgs e)
         {
             SetNetworkDrps();
         }
@@ -557,7 +557,7 @@ namespace WizardPages
             this.ManualRdo.Name = "ManualRdo";
             this.ManualRdo.TabStop = true;
             this.ManualRdo.UseVisualStyleBackColor = false;
-            this.ManualRdo.CheckedChanged += new System.EventHandler(this.ManualRdi_CheckedChanged);
+            this.ManualRdo.CheckedChanged += new System.EventHandler(this.ManualRdo_CheckedChanged);
             // 
             // ChangChk
             // 
