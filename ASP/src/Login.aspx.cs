@@ -54,7 +54,6 @@ namespace ASP {
         
         protected void Page_Load(object sender, System.EventArgs e) {
             Page.Title = Global.ElriNia.LoadString(40034);
-            MasterPages_LorsatroMasterPage master1  = ((MasterPages_LorsatroMasterPage)(Page.Master));
             if (!IsPostBack) {
                 TitleLbl.Text = k_Config.Instance.Title;
                 NoScriptDiv.InnerHtml = k_Tools.LoadString(40033);

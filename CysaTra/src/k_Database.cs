@@ -145,7 +145,7 @@ public class k_Database
     public void CheckOrUpdateClient()
     {
         // Logged before taking the lock, since Log takes mk_Locker itself.
-        LogIntern(string.Format("CheckOrUpdateClient()"));
+        LogIntern("CheckOrUpdateClient()");
 
         lock (mk_Locker)
         {
@@ -182,7 +182,7 @@ public class k_Database
 
     public void DeleteClient()
     {
-        LogIntern(string.Format("DeleteClient()"));
+        LogIntern("DeleteClient()");
 
         lock (mk_Locker)
         {

@@ -175,8 +175,7 @@ namespace Dralevio.WebExpress.Svc
 
 			for (int i = 1; i < ak_Arguments.Length; i++)
 			{
-				var lss_Arg = ak_Arguments[i];
-				var ls_Arg = lss_Arg.Trim('-', '/');
+				var ls_Arg = ak_Arguments[i].Trim('-', '/');
 				var ls_Args = ls_Arg.Split('=');
 				var ls_Key = ls_Args[0].ToLower();
 				var ls_Val = ls_Args.Length > 1 ? ls_Args[1] : string.Empty;

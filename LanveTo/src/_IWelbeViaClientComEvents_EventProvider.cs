@@ -38,7 +38,7 @@ namespace LanveTo
             // COM interop turns a failed lookup into an exception, which then leaves both fields
             // unset, so the next add retries Init.
             m_ConnectionPointContainer.FindConnectionPoint(ref IID__IWelbeViaClientComEvents, out pCP);
-            m_ConnectionPoint = (System.Runtime.InteropServices.ComTypes.IConnectionPoint)pCP;
+            m_ConnectionPoint = pCP;
 
             m_aEventSinkHelpers = new System.Collections.ArrayList();
         }

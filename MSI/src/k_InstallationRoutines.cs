@@ -303,13 +303,10 @@ namespace MSI
 
 		bool TryParseProgressString(string as_Message, out int[] ak_ProgressInts)
 		{
-			string[] ls_ProgressData = new string[7];
 			int[] li_ProgressInts = new int[5];
 
-			ak_ProgressInts = new int[5];
-
 			//Extract progress message information.
-			ls_ProgressData = as_Message.Split(new char[] { ' ' });
+			string[] ls_ProgressData = as_Message.Split(new char[] { ' ' });
 
 			int i = 0;
 
@@ -547,7 +544,7 @@ namespace MSI
 				// records are "MSI,caption,description,file,optional" or
 				// "EXE,caption,description,uninstallfile,uninstallparams,optional"; untagged ones
 				// are "caption,description,file" MSI records.
-				string installedFiles = (string)files.Substring((1));
+				string installedFiles = files.Substring(1);
 				string[] records = installedFiles.Split(new char[] { '|' });
 
 				foreach (string file in records)
@@ -591,7 +588,7 @@ namespace MSI
 			{
 				this.mk_MSIFiles = new List<k_InstallerSettingsFile>();
 
-				string installedFiles = (string)files.Substring((1));
+				string installedFiles = files.Substring(1);
 				string[] records = installedFiles.Split(new char[] { '|' });
 
 				foreach (string file in records)
@@ -672,7 +669,7 @@ namespace MSI
 			if (!String.IsNullOrEmpty(files))
 			{
 				StringBuilder sb_installedFiles = new StringBuilder();
-				string[] installedFiles = files.Substring((1)).Split(new char[] { '|' });
+				string[] installedFiles = files.Substring(1).Split(new char[] { '|' });
 
 				foreach (string file in installedFiles)
 				{
@@ -772,9 +769,7 @@ namespace MSI
 				WshShell shell = new WshShell();
 
 				// The WSH collection takes the key by reference, hence the object parameter.
-				string folder = (string)shell.SpecialFolders.Item(ref as_SpecialFolder);
-
-				return folder;
+				return (string)shell.SpecialFolders.Item(ref as_SpecialFolder);
 			}
 			catch
 			{

@@ -105,9 +105,7 @@ namespace MSI
                     return string.Empty;
                 }
 
-                string ls_Parameters = ms_Parameters;
-
-                return Environment.ExpandEnvironmentVariables(ls_Parameters);
+                return Environment.ExpandEnvironmentVariables(ms_Parameters);
             }
 
             set { ms_Parameters = value; }

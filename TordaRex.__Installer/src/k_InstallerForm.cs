@@ -117,9 +117,7 @@ namespace TordaRex.__Installer
                 };
 
 
-            Type type = typeof(k_InstallerSettings);
-
-            XmlSerializer serializer = new XmlSerializer(type, la_ExtraTypes);
+            XmlSerializer serializer = new XmlSerializer(typeof(k_InstallerSettings), la_ExtraTypes);
 
             string as_Directory = Path.GetDirectoryName(Application.ExecutablePath);
 
@@ -259,7 +257,7 @@ namespace TordaRex.__Installer
             // requires every page to be a Control.
             mk_WizardPages[ai_Page].InitPage(this);
             Text = string.Format("{0} - {1}", Ressources.Language.Title, mk_WizardPages[ai_Page].Caption);
-            WizardContainer.Controls.Add((Control)(object)mk_WizardPages[ai_Page]);
+            WizardContainer.Controls.Add((Control)mk_WizardPages[ai_Page]);
 
             // Set before LoadPage so that navigation started from LoadPage counts from this page.
             mi_CurrentPage = ai_Page;

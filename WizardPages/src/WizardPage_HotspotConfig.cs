@@ -90,7 +90,7 @@ namespace WizardPages
             Process process = Process.Start(processStartInfo);
             process.WaitForExit(30000);
             process.Close();
-            processStartInfo = new ProcessStartInfo("netsh.exe", string.Format("advfirewall firewall add rule name=\"Allow HTTP Connections\" protocol=TCP dir=in localport=80 action=allow"));
+            processStartInfo = new ProcessStartInfo("netsh.exe", "advfirewall firewall add rule name=\"Allow HTTP Connections\" protocol=TCP dir=in localport=80 action=allow");
             processStartInfo.WindowStyle = ProcessWindowStyle.Hidden;
             processStartInfo.CreateNoWindow = true;
             process = Process.Start(processStartInfo);
@@ -210,13 +210,12 @@ namespace WizardPages
                         // loading continues.
                         if (!socket.Connected)
                         {
-                            CustomMessageBox.Show(string.Format("{0}", "You need an active internet connection to install ElriNia HotSpot!"), FindForm());
+                            CustomMessageBox.Show("You need an active internet connection to install ElriNia HotSpot!", FindForm());
                         }
                     }
                     // Null when the connect failed, so no adapter is preselected.
                     IPEndPoint localEndPoint = socket.LocalEndPoint as IPEndPoint;
-                    NetworkInterface[] array = allNetworkInterfaces;
-                    foreach (NetworkInterface networkInterface in array)
+                    foreach (NetworkInterface networkInterface in allNetworkInterfaces)
                     {
                         // Only adapters that are up and can send are offered; loopback and tunnel
                         // adapters are excluded. Both lists get the same set.
@@ -225,8 +224,7 @@ namespace WizardPages
                             adapters.Add(networkInterface);
                             try
                             {
-                                UnicastIPAddressInformationCollection unicastAddresses = networkInterface.GetIPProperties().UnicastAddresses;
-                                foreach (UnicastIPAddressInformation address in unicastAddresses)
+                                foreach (UnicastIPAddressInformation address in networkInterface.GetIPProperties().UnicastAddresses)
                                 {
                                     if (localEndPoint != null && localEndPoint.Address.Equals(address.Address))
                                     {
@@ -244,7 +242,7 @@ namespace WizardPages
             }
             catch (Exception ex)
             {
-                CustomMessageBox.Show(string.Format("{0}", ex.Message), FindForm());
+                CustomMessageBox.Show(ex.Message, FindForm());
             }
             try
             {
@@ -269,7 +267,7 @@ namespace WizardPages
             }
             catch (Exception ex)
             {
-                CustomMessageBox.Show(string.Format("{0}", ex.Message), FindForm());
+                CustomMessageBox.Show(ex.Message, FindForm());
             }
             return true;
         }

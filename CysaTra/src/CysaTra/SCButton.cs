@@ -512,7 +512,7 @@ namespace CysaTra
 			writer.AddStyleAttribute( HtmlTextWriterStyle.Position, "relative" );
 			writer.RenderBeginTag( HtmlTextWriterTag.Div );
 
-			writer.AddAttribute( HtmlTextWriterAttribute.Src, ResolveClientUrl( BtnEnabled ? ImgMiddle : ImgDisabledMiddle ) ); ;
+			writer.AddAttribute( HtmlTextWriterAttribute.Src, ResolveClientUrl( BtnEnabled ? ImgMiddle : ImgDisabledMiddle ) );
 			writer.AddAttribute( HtmlTextWriterAttribute.Class, MiddleCss );
 			writer.AddAttribute( HtmlTextWriterAttribute.Id, GetId( "Middle" ) );
 			writer.AddAttribute( HtmlTextWriterAttribute.Alt, string.Empty );
