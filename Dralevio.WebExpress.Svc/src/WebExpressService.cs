@@ -25,7 +25,7 @@ namespace Dralevio.WebExpress.Svc
 
 		public k_WebExpressService()
 		{
-			ServiceName = "WebExpressSvc";
+			ServiceName = k_ProjectInstaller.ServiceName;
 			AutoLog = true;
 		}
 
