@@ -287,8 +287,8 @@ namespace Dralevio.WebExpress.Svc
 
 			base.OnBeforeInstall(ak_SavedState);
 
-			var ek_TraceListener = Trace.Listeners["EventLogTraceListener"] as System.Diagnostics.EventLogTraceListener;
-			if (ek_TraceListener != null) { ek_TraceListener.EventLog.Source = ServiceInstaller.ServiceName; }
+			var lk_TraceListener = Trace.Listeners["EventLogTraceListener"] as System.Diagnostics.EventLogTraceListener;
+			if (lk_TraceListener != null) { lk_TraceListener.EventLog.Source = ServiceInstaller.ServiceName; }
 		}
 
 		protected override void OnAfterInstall(System.Collections.IDictionary ak_SavedState)

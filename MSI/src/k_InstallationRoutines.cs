@@ -23,9 +23,9 @@ namespace MSI
 		/// Static, so all instances share it; keyed by package.
 		/// </summary>
 		private static Dictionary<string, string> mk_AdditionalCommandlines = new Dictionary<string, string>();
-		public delegate void OnNextInstallation(k_InstallerSettingsFile as_Installation);
-		public delegate void OnInstallationSuccess(k_InstallerSettingsFile as_Installation);
-		public delegate void OnInstallationError(k_InstallerSettingsFile as_Installation, Exception ak_Error);
+		public delegate void OnNextInstallation(k_InstallerSettingsFile ak_Installation);
+		public delegate void OnInstallationSuccess(k_InstallerSettingsFile ak_Installation);
+		public delegate void OnInstallationError(k_InstallerSettingsFile ak_Installation, Exception ak_Error);
 		public event OnNextInstallation NextInstallation
 		{
 			add { this.mk_NextInstallation += value; }

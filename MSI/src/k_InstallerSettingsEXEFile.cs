@@ -162,9 +162,9 @@ namespace MSI
         /// <summary>
         /// Only a deinstall is undone, by running the setup again. Otherwise nothing happens.
         /// </summary>
-        public override void Rollback(bool lb_Deinstalling)
+        public override void Rollback(bool ab_Deinstalling)
         {
-            if (lb_Deinstalling)
+            if (ab_Deinstalling)
             {
                 bool lb_NeedReboot;
 

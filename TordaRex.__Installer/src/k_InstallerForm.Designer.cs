@@ -54,7 +54,7 @@ namespace TordaRex.__Installer
             resources.ApplyResources(this.NextButton, "NextButton");
             this.NextButton.Name = "NextButton";
             this.NextButton.UseVisualStyleBackColor = true;
-            this.NextButton.Click += new System.EventHandler(this.NextButton_Click_1);
+            this.NextButton.Click += new System.EventHandler(this.NextButton_Click);
             // 
             // PrevButton
             // 

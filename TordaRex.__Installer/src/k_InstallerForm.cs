@@ -79,9 +79,9 @@ namespace TordaRex.__Installer
 
             if (SavedValues.ContainsKey("startpage"))
             {
-                string as_StartPage = string.Empty;
+                string ls_StartPage = string.Empty;
                 int startpage = 0;
-                if (SavedValues.TryGetValue("startpage", out as_StartPage) && int.TryParse(as_StartPage, out startpage))
+                if (SavedValues.TryGetValue("startpage", out ls_StartPage) && int.TryParse(ls_StartPage, out startpage))
                 {
                     // An explicit ConfigOnly argument takes precedence over this default.
                     if (startpage == 11 && !SavedValues.ContainsKey("ConfigOnly"))
@@ -119,7 +119,7 @@ namespace TordaRex.__Installer
 
             XmlSerializer serializer = new XmlSerializer(typeof(k_InstallerSettings), la_ExtraTypes);
 
-            string as_Directory = Path.GetDirectoryName(Application.ExecutablePath);
+            string ls_Directory = Path.GetDirectoryName(Application.ExecutablePath);
 
             // Made first, so the constructor finds them even when the file is not read.
             mk_SavedValues = new Dictionary<string, string>();
@@ -127,7 +127,7 @@ namespace TordaRex.__Installer
             mk_WizardPages = new Dictionary<int, IWizardPage>();
 
             // Read from files.config beside the executable, not from the current directory.
-            using (XmlReader reader = XmlReader.Create(string.Format(@"{0}\files.config", as_Directory)))
+            using (XmlReader reader = XmlReader.Create(string.Format(@"{0}\files.config", ls_Directory)))
             {
                 // CanDeserialize only checks that the root element fits k_InstallerSettings.
                 if (!serializer.CanDeserialize(reader))
@@ -360,7 +360,7 @@ namespace TordaRex.__Installer
             }
         }
 
-        private void NextButton_Click_1(object sender, EventArgs e)
+        private void NextButton_Click(object sender, EventArgs e)
         {
             if (mk_WizardPages[mi_CurrentPage].NextClicked())
             {

@@ -366,7 +366,7 @@ namespace WizardPages
             mb_Completed = true;
         }
 
-        private void InstallRouting(NetworkInterface lk_Interface)
+        private void InstallRouting(NetworkInterface ak_Interface)
         {
             ProcessStartInfo processStartInfo = new ProcessStartInfo("netsh.exe", "routing ip autodhcp install");
             processStartInfo.WindowStyle = ProcessWindowStyle.Hidden;
@@ -374,10 +374,10 @@ namespace WizardPages
             Process process = Process.Start(processStartInfo);
             process.WaitForExit(30000);
             process.Close();
-            if (lk_Interface != null)
+            if (ak_Interface != null)
             {
                 // Quotes are removed so the name cannot end the quoted netsh argument early.
-                processStartInfo = new ProcessStartInfo("netsh.exe", string.Format("set interface InterfaceName=\"{0}\" mode=enable", lk_Interface.Name.Replace("\"", string.Empty)));
+                processStartInfo = new ProcessStartInfo("netsh.exe", string.Format("set interface InterfaceName=\"{0}\" mode=enable", ak_Interface.Name.Replace("\"", string.Empty)));
                 processStartInfo.WindowStyle = ProcessWindowStyle.Hidden;
                 processStartInfo.CreateNoWindow = true;
                 process = Process.Start(processStartInfo);
