@@ -7,7 +7,6 @@ namespace TordaRex.__Startup
 
     public class k_Button : UserControl
     {
-        // Methods
         protected override void OnCreateControl()
         {
             // This style must be on before BackColor is set to Transparent, since WinForms rejects
@@ -84,7 +83,6 @@ namespace TordaRex.__Startup
                 this.BackgroundImage = mk_DisabledImage;
         }
 
-        // Properties
         public Image OverImage
         {
             get { return mk_OverImage; }
