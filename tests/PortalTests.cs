@@ -10,7 +10,7 @@ using Xunit;
 public class PortalCollection : ICollectionFixture<PortalHost> { }
 
 /// <summary>
-/// The portal's jobs over HTTP, through WebExpress, as a guest's browser uses them.
+/// The portal's pages over HTTP, through WebExpress, as a guest's browser uses them.
 /// </summary>
 [Collection("portal")]
 public class PortalTests
