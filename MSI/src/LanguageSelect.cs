@@ -81,7 +81,7 @@ namespace MSI
 			this.Close();
 		}
 
-		void button1_Click(object sender, EventArgs e)
+		void CancelBtn_Click(object sender, EventArgs e)
 		{
 			this.Close();
 		}
@@ -110,10 +110,10 @@ namespace MSI
 		    System.ComponentModel.ComponentResourceManager resources = new System.ComponentModel.ComponentResourceManager(typeof(LanguageSelect));
 			this.OKBtn = new System.Windows.Forms.Button();
 			this.LanguageDrp = new System.Windows.Forms.ComboBox();
-			this.pictureBox1 = new System.Windows.Forms.PictureBox();
-			this.button1 = new System.Windows.Forms.Button();
-			this.label1 = new System.Windows.Forms.Label();
-			((System.ComponentModel.ISupportInitialize)(this.pictureBox1)).BeginInit();
+			this.LogoPic = new System.Windows.Forms.PictureBox();
+			this.CancelBtn = new System.Windows.Forms.Button();
+			this.InfoLbl = new System.Windows.Forms.Label();
+			((System.ComponentModel.ISupportInitialize)(this.LogoPic)).BeginInit();
 			this.SuspendLayout();
 			// 
 			// OKBtn
@@ -135,37 +135,37 @@ namespace MSI
 			this.LanguageDrp.Size = new System.Drawing.Size(259, 21);
 			this.LanguageDrp.TabIndex = 1;
 			// 
-			// pictureBox1
+			// LogoPic
 			// 
-			this.pictureBox1.BackColor = System.Drawing.Color.Transparent;
-			this.pictureBox1.Image = global::MSI.Properties.Resources.tordarex_install_b;
-			this.pictureBox1.InitialImage = null;
-			this.pictureBox1.Location = new System.Drawing.Point(12, 12);
-			this.pictureBox1.Name = "pictureBox1";
-			this.pictureBox1.Size = new System.Drawing.Size(48, 48);
-			this.pictureBox1.SizeMode = System.Windows.Forms.PictureBoxSizeMode.StretchImage;
-			this.pictureBox1.TabIndex = 2;
-			this.pictureBox1.TabStop = false;
+			this.LogoPic.BackColor = System.Drawing.Color.Transparent;
+			this.LogoPic.Image = global::MSI.Properties.Resources.tordarex_install_b;
+			this.LogoPic.InitialImage = null;
+			this.LogoPic.Location = new System.Drawing.Point(12, 12);
+			this.LogoPic.Name = "LogoPic";
+			this.LogoPic.Size = new System.Drawing.Size(48, 48);
+			this.LogoPic.SizeMode = System.Windows.Forms.PictureBoxSizeMode.StretchImage;
+			this.LogoPic.TabIndex = 2;
+			this.LogoPic.TabStop = false;
 			// 
-			// button1
+			// CancelBtn
 			// 
-			this.button1.Location = new System.Drawing.Point(195, 71);
-			this.button1.Name = "button1";
-			this.button1.Size = new System.Drawing.Size(96, 22);
-			this.button1.TabIndex = 3;
-			this.button1.Text = "Cancel";
-			this.button1.UseVisualStyleBackColor = true;
-			this.button1.Click += new System.EventHandler(this.button1_Click);
+			this.CancelBtn.Location = new System.Drawing.Point(195, 71);
+			this.CancelBtn.Name = "CancelBtn";
+			this.CancelBtn.Size = new System.Drawing.Size(96, 22);
+			this.CancelBtn.TabIndex = 3;
+			this.CancelBtn.Text = "Cancel";
+			this.CancelBtn.UseVisualStyleBackColor = true;
+			this.CancelBtn.Click += new System.EventHandler(this.CancelBtn_Click);
 			// 
-			// label1
+			// InfoLbl
 			// 
-			this.label1.AutoSize = true;
-			this.label1.BackColor = System.Drawing.Color.Transparent;
-			this.label1.Location = new System.Drawing.Point(82, 12);
-			this.label1.Name = "label1";
-			this.label1.Size = new System.Drawing.Size(303, 13);
-			this.label1.TabIndex = 4;
-			this.label1.Text = "Select the language for this installation from the choices below.";
+			this.InfoLbl.AutoSize = true;
+			this.InfoLbl.BackColor = System.Drawing.Color.Transparent;
+			this.InfoLbl.Location = new System.Drawing.Point(82, 12);
+			this.InfoLbl.Name = "InfoLbl";
+			this.InfoLbl.Size = new System.Drawing.Size(303, 13);
+			this.InfoLbl.TabIndex = 4;
+			this.InfoLbl.Text = "Select the language for this installation from the choices below.";
 			// 
 			// LanguageSelect
 			// 
@@ -174,9 +174,9 @@ namespace MSI
 			this.BackgroundImage = global::MSI.Properties.Resources.intall_dlg_gfx;
 			this.BackgroundImageLayout = System.Windows.Forms.ImageLayout.Stretch;
 			this.ClientSize = new System.Drawing.Size(394, 109);
-			this.Controls.Add(this.label1);
-			this.Controls.Add(this.button1);
-			this.Controls.Add(this.pictureBox1);
+			this.Controls.Add(this.InfoLbl);
+			this.Controls.Add(this.CancelBtn);
+			this.Controls.Add(this.LogoPic);
 			this.Controls.Add(this.LanguageDrp);
 			this.Controls.Add(this.OKBtn);
 			this.FormBorderStyle = System.Windows.Forms.FormBorderStyle.FixedDialog;
@@ -185,7 +185,7 @@ namespace MSI
 			this.Name = "LanguageSelect";
 			this.StartPosition = System.Windows.Forms.FormStartPosition.CenterScreen;
 			this.Text = "Choose Setup Language";
-			((System.ComponentModel.ISupportInitialize)(this.pictureBox1)).EndInit();
+			((System.ComponentModel.ISupportInitialize)(this.LogoPic)).EndInit();
 			this.ResumeLayout(false);
 			this.PerformLayout();
 
@@ -197,8 +197,8 @@ namespace MSI
 
 		Button OKBtn;
 		ComboBox LanguageDrp;
-		PictureBox pictureBox1;
-		Button button1;
-		Label label1;
+		PictureBox LogoPic;
+		Button CancelBtn;
+		Label InfoLbl;
 	}
 }
